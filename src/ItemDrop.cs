@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public struct ItemDrop
+{
+	public ObjectAsset item;
+	public float chance;
+	public bool unique;
+	public bool always;
+	public int minQty;
+	public int maxQty;
+
+	/// <summary>
+	/// Zero or negative min and max both fall back to 1, so unset drops give one item.
+	/// </summary>
+	public int MinQty
+	{
+		get { return minQty > 0 ? minQty : 1; }
+	}
+
+	public int MaxQty
+	{
+		get { return maxQty > 0 ? maxQty : 1; }
+	}
+}
