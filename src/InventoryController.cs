@@ -269,7 +269,7 @@ public class InventoryController : MonoBehaviour
         this.usingItem = null;
     }
 
-    public int AddToInventory(ObjectAsset obj, int count, ItemProperties properties, bool silent = false)
+    public int AddToInventory(ObjectAsset obj, int count, ItemProperties properties = default(ItemProperties), bool silent = false)
     {
         // Diamonds never enter the inventory. In free mode they are credited to the diamond
         // balance and 0 is returned. In paid mode they are swapped for item 263 and stored

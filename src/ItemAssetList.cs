@@ -1,0 +1,7 @@
+public class ItemAssetList : AssetList<ItemAsset>
+{
+	public ItemAsset[] DiscoveryItems
+	{
+		get { return items; }
+	}
+}

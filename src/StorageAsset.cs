@@ -1,0 +1,4 @@
+public class StorageAsset : ItemAsset
+{
+	public int slots = 18;
+}

@@ -1,0 +1,4 @@
+public class SummonerAsset : ItemAsset
+{
+	public ObjectAsset toSummon;
+}

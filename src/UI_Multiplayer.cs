@@ -1,0 +1,63 @@
+using UnityEngine;
+
+/// <summary>
+/// The online menu: connect to the lobby, the friends list, the lobby chat and leaving. The
+/// connect mask covers the screen while a connection or a join is under way.
+/// </summary>
+public class UI_Multiplayer : UI_Panel
+{
+	[SerializeField]
+	private GameObject connectMask;
+
+	void Start()
+	{
+		CanvasOn(false);
+		connectMask.SetActive(false);
+		NetworkController network = GameController.instance.networkController;
+		network.onConnectedToLobby += HideConnectMask;
+		network.onConnected += GameController_instance_networkController_onConnected;
+		network.onDisconnected += HideConnectMask;
+	}
+
+	void GameController_instance_networkController_onConnected(bool master)
+	{
+		HideConnectMask();
+		Close();
+	}
+
+	public void ShowConnectMask()
+	{
+		connectMask.SetActive(true);
+	}
+
+	public void HideConnectMask()
+	{
+		connectMask.SetActive(false);
+	}
+
+	public void Connect()
+	{
+		GameController.instance.sound.PlayClick();
+		ShowConnectMask();
+		GameController.instance.networkController.Connect();
+	}
+
+	public void Friends()
+	{
+		GameController.instance.hud.ui_FriendsList.Show();
+	}
+
+	public void LobbyChat()
+	{
+		GameController.instance.hud.ui_LobbyChat.Show();
+	}
+
+	public void Leave()
+	{
+		GameController.instance.sound.PlayClick();
+		GameController.instance.networkController.Disconnect();
+		GameController.instance.hud.ui_FriendsList.Close();
+		GameController.instance.hud.ui_LobbyChat.Close();
+		Close();
+	}
+}

@@ -1,0 +1,4 @@
+public class WallTileAsset : ItemAsset
+{
+	public int fillType;
+}
