@@ -43,7 +43,6 @@ public class HotkeyController : MonoBehaviour
 			inited = true;
 		}
 		Load();
-		selected = 0;
 		// The player's weapon listens from its Start, a frame after the slot start.
 		StartCoroutine(_SelectAfterStart());
 	}

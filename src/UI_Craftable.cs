@@ -34,6 +34,7 @@ public class UI_Craftable : UI_Panel
 			go.transform.SetParent(this.list, false);
 			UI_CraftSlot slot = go.GetComponent<UI_CraftSlot>();
 			slot.Init(list.items[i]);
+			go.name = "RecipeSlot_" + list.items[i].Id;
 			bool unlock = unlocked.Contains(list.items[i].Id);
 			slot.Lock(!unlock);
 			slot.onSelectSlot += OnSelectSlot;

@@ -145,7 +145,7 @@ namespace UnityEngine
             foreach (var (g, d) in near)
             {
                 var r = g.GetComponentInChildren<SpriteRenderer>();
-                sb.AppendLine("  " + g.name + " at " + P(g.transform.position) + (r != null && r.enabled ? " sprite=" + (r.sprite != null ? r.sprite.name : "none") : "") + " d=" + F(d));
+                sb.AppendLine("  " + g.name + " at " + P(g.transform.position) + (r != null && r.enabled ? " sprite=" + SpriteName(r.sprite) : "") + " d=" + F(d));
             }
             return sb.ToString();
         }
@@ -168,13 +168,13 @@ namespace UnityEngine
             var sb = new StringBuilder();
             foreach (var c in g.comps)
             {
-                if (c is Behaviour b && !b.enabled && !(c is Selectable)) { if (!activeOnly && c is Graphic) sb.Append(" " + Kind(c) + "(off)"); continue; }
+                if (c is Behaviour b && !b.enabled) { if (!activeOnly && (c is Graphic || c is Selectable)) sb.Append(" " + Kind(c) + "(off)"); continue; }
                 switch (c)
                 {
                     case Text t: sb.Append(" text=" + Q(t.text)); break;
                     case TextMeshProUGUI t: sb.Append(" text=" + Q(t.text)); break;
-                    case Image i: sb.Append(" image=" + (i.sprite != null ? i.sprite.name : "none")); if (i.fillAmount < 1) sb.Append(" fill=" + F(i.fillAmount)); break;
-                    case SpriteRenderer r: if (r.enabled) sb.Append(" sprite=" + (r.sprite != null ? r.sprite.name : "none")); break;
+                    case Image i: sb.Append(" image=" + SpriteName(i.sprite)); if (i.fillAmount < 1) sb.Append(" fill=" + F(i.fillAmount)); break;
+                    case SpriteRenderer r: if (r.enabled) sb.Append(" sprite=" + SpriteName(r.sprite)); break;
                     case Slider s: sb.Append(" slider=" + F(s.value) + " [" + F(s.minValue) + ".." + F(s.maxValue) + "]"); break;
                     case Toggle t: sb.Append(" toggle=" + (t.isOn ? "on" : "off")); break;
                     case InputField f: sb.Append(" input=" + Q(f.text)); break;
@@ -187,6 +187,7 @@ namespace UnityEngine
 
         static IEnumerable<GameObject> Ancestors(GameObject g) { for (var t = g.transform.parentT; t != null; t = t.parentT) yield return t.go; }
 
+        static string SpriteName(Sprite s) => s == null ? "none" : s.name.Length > 0 ? s.name : "(unnamed)";
         static string Kind(Component c) => c is Image ? "image" : c is Text || c is TextMeshProUGUI ? "text" : c.GetType().Name.ToLowerInvariant();
         static string Q(string s) => "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
         static string F(float v) => v.ToString("0.##", CultureInfo.InvariantCulture);
