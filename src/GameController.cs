@@ -200,12 +200,12 @@ public class GameController : MonoBehaviour
 		paused = false;
 		Time.timeScale = 1f;
 		MovementEffects.Timing.KillCoroutines("worldLoop");
+		hud.CloseAll();
 		if (player != null)
 			Destroy(player.gameObject);
 		player = null;
 		world.Reset(true);
 		map.Clear();
-		hud.CloseAll();
 		hud.ShowMenu(true);
 	}
 

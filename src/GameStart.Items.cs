@@ -62,6 +62,13 @@ public static partial class GameStart
 		hud.ui_IAP = Item<UI_IAP>(parent);
 		CanvasGroup questPanel = Node("questPanel", hud.ui_IAP.transform).AddComponent<CanvasGroup>();
 		CanvasGroup sellPanel = Node("sellPanel", hud.ui_IAP.transform).AddComponent<CanvasGroup>();
+		CanvasGroup contentPanel = Node("contentPanel", hud.ui_IAP.transform).AddComponent<CanvasGroup>();
+		CanvasGroup descPanel = Node("descPanel", hud.ui_IAP.transform).AddComponent<CanvasGroup>();
+		Set(hud.ui_IAP, "contentPanel", contentPanel);
+		Set(hud.ui_IAP, "list", Node("list", contentPanel.transform).transform);
+		Set(hud.ui_IAP, "descPanel", descPanel);
+		Set(hud.ui_IAP, "selectedTitle", Add<TMPro.TextMeshProUGUI>("selectedTitle", descPanel.transform));
+		Set(hud.ui_IAP, "selectedDesc", Add<TMPro.TextMeshProUGUI>("selectedDesc", descPanel.transform));
 		UI_Quest quest = Add<UI_Quest>("UI_Quest", questPanel.transform);
 		Set(hud.ui_IAP, "questPanel", questPanel);
 		Set(hud.ui_IAP, "sellPanel", sellPanel);

@@ -24,6 +24,7 @@ public class Unit : UnitBody
 
 	UnitSkills skill;
 	float nextSearch;
+	float nextSkill;
 	float wanderUntil;
 	Vector2 wanderDirection;
 
@@ -76,9 +77,17 @@ public class Unit : UnitBody
 		return null;
 	}
 
+	/// <summary>
+	/// The attack animation's strike: an attack trigger set this frame strikes.
+	/// </summary>
 	void Update()
 	{
 		RunLoop();
+		if (!dead && anim.GetBool(Definitions.anim_Attack))
+		{
+			anim.ResetTrigger(Definitions.anim_Attack);
+			RunAttackCoroutine();
+		}
 	}
 
 	protected virtual void RunLoop()
@@ -174,10 +183,14 @@ public class Unit : UnitBody
 			Wander();
 			return;
 		}
-		if (skill != null && skill.CanUse())
+		if (skill != null && Time.time >= nextSkill)
 		{
-			skill.SpecialAttack();
-			return;
+			nextSkill = Time.time + 0.5f;
+			if (skill.CanUse())
+			{
+				skill.SpecialAttack();
+				return;
+			}
 		}
 		velocity = (target.MyPosition - MyPosition).normalized * MoveSpeed;
 		myRigid.velocity = velocity;
@@ -245,7 +258,6 @@ public class Unit : UnitBody
 		myRigid.velocity = Vector2.zero;
 		UpdateTargetFaceDirection();
 		anim.SetTrigger(Definitions.anim_Attack);
-		RunAttackCoroutine();
 		Timing.RunCoroutine(_CoolDown().CancelWith(gameObject));
 	}
 

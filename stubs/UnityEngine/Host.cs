@@ -15,12 +15,15 @@ namespace UnityEngine
     public static partial class EngineHost
     {
         /// <summary>A GameObject by full path ("Hud/UI_Inventory/Slot"), by the end of its path, or by name;
-        /// inactive ones included, an active one preferred.</summary>
+        /// inactive ones included, an active one preferred. "NAME#N" is the Nth (from 1) of objects of that name.</summary>
         public static GameObject Find(string nameOrPath)
         {
             var p = nameOrPath.Trim().Trim('/');
+            int hash = p.LastIndexOf('#'), n = 0;
+            if (hash > 0 && int.TryParse(p.Substring(hash + 1), out n)) p = p.Substring(0, hash);
             var m = objects.FindAll(g => PathOf(g) == p);
             if (m.Count == 0) m = p.Contains('/') ? objects.FindAll(g => PathOf(g).EndsWith("/" + p)) : objects.FindAll(g => g.name == p);
+            if (n > 0) return n <= m.Count ? m[n - 1] : null;
             return m.Find(g => g.activeInHierarchy) ?? m.FirstOrDefault();
         }
 
@@ -151,16 +154,21 @@ namespace UnityEngine
         }
 
         // One line per object (name, position for world objects, what its components show), children indented.
-        // On screen (activeOnly) a group faded out (alpha 0) shows nothing beneath it.
-        static void Tree(StringBuilder sb, GameObject g, int depth, bool activeOnly, string head = null)
+        // On screen (activeOnly) a group faded out (alpha 0) shows nothing, nor does an object showing nothing.
+        static bool Tree(StringBuilder sb, GameObject g, int depth, bool activeOnly, string head = null)
         {
+            if (activeOnly && g.GetComponent<CanvasGroup>() is { enabled: true, alpha: <= 0f }) return false;
+            var details = Details(g, activeOnly);
+            var children = new StringBuilder();
+            bool shown = false;
+            foreach (var c in g.transform.children.ToArray())
+                if (!activeOnly || c.go.activeSelf) shown |= Tree(children, c.go, depth + 1, activeOnly);
+            if (activeOnly && details.Length == 0 && !shown && depth > 1) return false;
             sb.Append(' ', depth * 2).Append(head ?? g.name);
             if (head == null && !activeOnly && !g.activeSelf) sb.Append(" [inactive]");
             if (!(g.transform is RectTransform) && g.transform.parentT == null || g.GetComponent<SpriteRenderer>() != null) sb.Append(" at " + P(g.transform.position));
-            sb.AppendLine(Details(g, activeOnly));
-            if (activeOnly && g.GetComponent<CanvasGroup>() is { enabled: true, alpha: <= 0f }) return;
-            foreach (var c in g.transform.children.ToArray())
-                if (!activeOnly || c.go.activeSelf) Tree(sb, c.go, depth + 1, activeOnly);
+            sb.AppendLine(details).Append(children);
+            return true;
         }
 
         static string Details(GameObject g, bool activeOnly)
@@ -171,8 +179,8 @@ namespace UnityEngine
                 if (c is Behaviour b && !b.enabled) { if (!activeOnly && (c is Graphic || c is Selectable)) sb.Append(" " + Kind(c) + "(off)"); continue; }
                 switch (c)
                 {
-                    case Text t: sb.Append(" text=" + Q(t.text)); break;
-                    case TextMeshProUGUI t: sb.Append(" text=" + Q(t.text)); break;
+                    case Text t: if (!activeOnly || t.text != "") sb.Append(" text=" + Q(t.text)); break;
+                    case TextMeshProUGUI t: if (!activeOnly || t.text != "") sb.Append(" text=" + Q(t.text)); break;
                     case Image i: sb.Append(" image=" + SpriteName(i.sprite)); if (i.fillAmount < 1) sb.Append(" fill=" + F(i.fillAmount)); break;
                     case SpriteRenderer r: if (r.enabled) sb.Append(" sprite=" + SpriteName(r.sprite)); break;
                     case Slider s: sb.Append(" slider=" + F(s.value) + " [" + F(s.minValue) + ".." + F(s.maxValue) + "]"); break;
