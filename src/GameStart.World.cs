@@ -223,7 +223,9 @@ public static partial class GameStart
 		Set(dungeon, "miniBosses", Points("miniBosses", instance.transform, 14, 8));
 		Set(dungeon, "boss", Points("boss", instance.transform, 17, 5));
 		Set(dungeon, "treasures", Points("treasures", instance.transform, 18, 9));
-		Set(dungeon, "spawnPoint", Points("spawnPoint", instance.transform, 2, 2));
+		GameObject spawnPoint = Node("spawnPoint", instance.transform);
+		spawnPoint.transform.localPosition = new Vector3(2f, 2f, 0f);
+		Set(dungeon, "spawnPoint", spawnPoint);
 		Set(dungeon, "lightSource", Points("lightSource", instance.transform, 5, 5, 15, 5));
 		Set(gc.dungeonController, "dungeonContent", content);
 		Set(gc.dungeonController, "dungeonInstances", new GameObject[] { instance });

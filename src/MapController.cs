@@ -434,7 +434,7 @@ public class MapController : MonoBehaviour
 	{
 		Unit u = FastPoolManager.GetPool(unit.id, unit.prefab).FastInstantiate().GetComponent<Unit>();
 		Vector2 pos = new Vector2(x, y);
-		u.InitUnit(pos, new ItemProperties(), false, floor);Debug.Log("DBG spawn " + unit.titleKey + " at " + pos);
+		u.InitUnit(pos, new ItemProperties(), false, floor);
 		Track(u, floor);
 		if (onUnitSpawned != null)
 			onUnitSpawned(pos, u);

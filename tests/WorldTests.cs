@@ -1,0 +1,323 @@
+using System.Collections.Generic;
+using ControlFreak2;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The world's jobs played through the game: the player walks, aims with the aim stick and acts
+/// with the held item by the attack button. Wild spawns are off unless a test wants them.
+/// </summary>
+public class WorldTests
+{
+	readonly Play play;
+	GameController Gc { get { return play.Gc; } }
+	PlayerController Player { get { return play.Gc.player; } }
+
+	public WorldTests()
+	{
+		play = new Play();
+		foreach (WorldSpawnAsset.FloorSpawn floor in GameData.spawns.spawns)
+			floor.limit = 0;
+		play.StartSlot(0);
+		EngineHost.Call("UI_Confirm", "No");
+		play.Wait(0.5f);
+	}
+
+	void Give(ObjectAsset item, int qty, int slot = 0)
+	{
+		int i = Gc.inventory.AddToInventory(item, qty, new ItemProperties());
+		Gc.hotkey.MoveInventoryToHotKey(i, slot);
+		play.Call("HotKeySlot_" + slot, "Select");
+		play.Wait(0.1f);
+	}
+
+	void Stand(float x, float y, float faceX, float faceY)
+	{
+		Player.MyTransform.position = new Vector3(x, y, 0f);
+		CF2Input.SetAxis("WHorizontal", faceX);
+		CF2Input.SetAxis("WVertical", faceY);
+		play.Wait(0.5f);
+		CF2Input.SetAxis("WHorizontal", 0f);
+		CF2Input.SetAxis("WVertical", 0f);
+	}
+
+	void Hit(int times = 1)
+	{
+		for (int i = 0; i < times; i++)
+		{
+			CF2Input.SetButton("Attacking", true);
+			play.Wait(0.05f);
+			CF2Input.SetButton("Attacking", false);
+			play.Wait(0.5f);
+		}
+	}
+
+	void Walk(string axis, float value, float seconds)
+	{
+		CF2Input.SetAxis(axis, value);
+		play.Wait(seconds);
+		CF2Input.SetAxis(axis, 0f);
+		play.Wait(0.1f);
+	}
+
+	int Tile(int x, int y)
+	{
+		return Gc.map.TileType(new Vector2(x, y), -1, true);
+	}
+
+	static List<T> Live<T>() where T : Objects
+	{
+		return new List<T>(System.Array.FindAll(Object.FindObjectsOfType<T>(), o => o.gameObject.activeInHierarchy && o.Alive));
+	}
+
+	static T At<T>(float x, float y) where T : Objects
+	{
+		return Live<T>().Find(o => o.MyPosition == new Vector2(x, y));
+	}
+
+	[Fact]
+	public void WalkingIsSlowInWaterChangesChunksAndStopsFishing()
+	{
+		int chunks = 0;
+		Gc.map.onChunkChanged += (x, y) => chunks++;
+		Walk("Horizontal", 1f, 2f);
+		Assert.InRange(Player.MyPosition.x - 20f, 4.8f, 5.2f);
+		Assert.Equal(1, chunks);
+		Player.MyTransform.position = new Vector3(20f, 12f, 0f);
+		Walk("Horizontal", 1f, 1f);
+		Assert.InRange(Player.MyPosition.x - 20f, 1f, 1.5f);
+		Give(GameData.fishingRod, 1);
+		Stand(20f, 14.2f, 0f, -1f);
+		Hit();
+		Assert.True(Gc.fishing.Fishing);
+		Walk("Horizontal", 1f, 0.2f);
+		Assert.False(Gc.fishing.Fishing);
+	}
+
+	[Fact]
+	public void ToolsWorkTheTilesAndHandsBreakABush()
+	{
+		Stand(20f, 17f, 0f, 1f);
+		Hit(3);
+		Assert.Null(At<ItemObject>(20f, 18f));
+		Give(GameData.axe, 1);
+		Stand(22f, 16f, 1f, 0f);
+		Hit(3);
+		Assert.Equal(TilesetHelpers.Grass, Tile(23, 16));
+		Assert.Contains(Live<LootItem>(), l => l.asset == GameData.wood);
+		Give(GameData.hoe, 1, 1);
+		Stand(20f, 16f, 1f, 0f);
+		Hit();
+		Assert.Equal(TilesetHelpers.Tilled, Tile(21, 16));
+		Give(GameData.seed, 2, 2);
+		Hit();
+		Give(GameData.waterBucket, 1, 3);
+		Hit();
+		Assert.True(At<PlantObject>(21f, 16f).Watered);
+		Give(GameData.bucket, 1, 4);
+		Stand(20f, 14.2f, 0f, -1f);
+		Hit();
+		Assert.Equal(GameData.waterBucket, Gc.hotkey.EquippedItem);
+		Give(GameData.floorTile, 1, 5);
+		Stand(30f, 16f, 1f, 0f);
+		Hit();
+		Assert.Equal(TilesetHelpers.WoodFloor, Tile(31, 16));
+		play.NoExceptions();
+	}
+
+	[Fact]
+	public void PlaceEatMountSummonAndShoot()
+	{
+		Give(GameData.craftTable, 1);
+		Stand(30f, 20f, 1f, 0f);
+		Hit();
+		Assert.NotNull(At<CraftTable>(31f, 20f));
+		Give(GameData.carrot, 2, 1);
+		Stand(15f, 29f, 0f, -1f);
+		Hit();
+		Assert.Equal(1, Gc.hotkey.GetInventorySlot(1).Quantity);
+		Give(GameData.horse, 1, 2);
+		Hit();
+		Assert.True(Player.mounted);
+		Give(GameData.whistle, 1, 3);
+		Hit();
+		Assert.Single(Live<PetUnit>());
+		Gc.equipment.EquipSlot(Gc.inventory.AddToInventory(GameData.arrow, 10, new ItemProperties()), 4);
+		Give(GameData.bow, 1, 4);
+		Live<PetUnit>()[0].Dead(false);
+		Unit archer = (Unit)Gc.map.SpawnUnit(18, 29, GameData.archer);
+		Stand(15f, 29f, 1f, 0f);
+		Hit();
+		play.Wait(0.5f);
+		Assert.True(archer.HP < GameData.archer.HP);
+		play.NoExceptions();
+	}
+
+	[Fact]
+	public void FishBiteAtWaterAndAreLanded()
+	{
+		bool landed = false;
+		for (int i = 0; i < 10 && !landed; i++)
+		{
+			Give(GameData.fishingRod, 1);
+			Stand(20f, 14.2f, 0f, -1f);
+			Hit();
+			Gc.fishing.Hit(true);
+			play.Wait(4f);
+			landed = Live<LootItem>().Exists(l => l.asset == GameData.fish);
+		}
+		Assert.True(landed);
+	}
+
+	[Fact]
+	public void TheWorldLives()
+	{
+		GameData.spawns.spawns[0].limit = 6;
+		for (int i = 0; i < 60 && Live<Unit>().Count == 0; i++)
+			play.Wait(1f);
+		Assert.NotEmpty(Live<Unit>());
+		foreach (Unit u in Live<Unit>())
+			u.Dead(false);
+		GameData.spawns.spawns[0].limit = 0;
+		int hp = Player.HP;
+		Gc.map.SpawnUnit(23, 16, GameData.slime);
+		for (int i = 0; i < 50 && Player.HP == hp; i++)
+			play.Wait(0.1f);
+		Assert.True(Player.HP < hp);
+		Assert.NotEmpty(Object.FindObjectsOfType<DamageText>());
+		Unit burning = (Unit)Gc.map.SpawnUnit(30, 28, GameData.chicken);
+		burning.AddStatusEffect(StatusEffect.Burning, 3, 2);
+		play.Wait(3.5f);
+		Assert.Equal(GameData.chicken.HP - 6, burning.HP);
+		NPCUnit merchant = (NPCUnit)Gc.map.SpawnUnit(30, 12, GameData.shopNpc);
+		play.Wait(20f);
+		Assert.True(merchant.IsStationed);
+		merchant.Interact(null);
+		Assert.True(Gc.hud.ui_IAP.Active);
+	}
+
+	[Fact]
+	public void PlantsGrowMachinesWorkAndChestsOpen()
+	{
+		float stage = GameData.seed.hoursPerStage * TimeController.Instance.HourInSeconds;
+		Give(GameData.hoe, 1);
+		Stand(33f, 20f, 1f, 0f);
+		Hit();
+		Give(GameData.seed, 1, 1);
+		Hit();
+		PlantObject plant = At<PlantObject>(34f, 20f);
+		Give(GameData.sprinkler, 1, 2);
+		Stand(33f, 21f, 1f, 0f);
+		Hit();
+		Assert.True(plant.Watered);
+		for (int i = 0; i < 3; i++)
+		{
+			plant.Water();
+			play.Wait(stage + 1f);
+		}
+		Assert.True(plant.Ripe);
+		plant.Interact(null);
+		Assert.Contains(Live<LootItem>(), l => l.asset == GameData.carrot);
+		Give(GameData.feeder, 1, 3);
+		Stand(29f, 22f, 1f, 0f);
+		Hit();
+		Give(GameData.carrot, 2, 4);
+		Hit();
+		Assert.True(At<FeederObject>(30f, 22f).HasFood);
+		Give(GameData.incubator, 1, 5);
+		Stand(25f, 22f, 1f, 0f);
+		Hit();
+		Give(GameData.egg, 1, 6);
+		Hit();
+		play.Wait(GameData.incubatorList.items[0].bakeHours * TimeController.Instance.HourInSeconds + 1f);
+		At<Incubator>(26f, 22f).Interact(null);
+		Assert.Single(Live<HatchedUnit>());
+		play.Wait(8f);
+		Assert.Contains(Live<LootItem>(), l => l.asset == GameData.egg);
+		Give(GameData.adChest, 1, 7);
+		Stand(21f, 28f, 1f, 0f);
+		Hit();
+		int gems = Gc.diamond.Count;
+		At<AdChest>(22f, 28f).Interact(null);
+		foreach (LootItem loot in Live<LootItem>())
+			loot.Interact();
+		Assert.True(Gc.diamond.Count > gems);
+	}
+
+	[Fact]
+	public void StairsLeadDownToTheDarkCaveAndUp()
+	{
+		Stand(25f, 19f, 0f, 1f);
+		Hit();
+		Assert.Equal(1, Gc.map.CurrentFloor);
+		Assert.Equal(1, Player.CurrentFloor);
+		Assert.Equal(TilesetHelpers.CaveFloor, Tile(25, 19));
+		Assert.Null(At<ItemObject>(20f, 18f));
+		play.Wait(1f);
+		Assert.True(EngineHost.Find("FovController").GetComponent<SpriteRenderer>().enabled);
+		Hit();
+		Assert.Equal(0, Gc.map.CurrentFloor);
+		Assert.NotNull(At<ItemObject>(20f, 18f));
+	}
+
+	[Fact]
+	public void TheWorldComesBackAfterTheMenu()
+	{
+		Give(GameData.hoe, 1);
+		Stand(33f, 16f, 1f, 0f);
+		Hit();
+		Give(GameData.seed, 1, 1);
+		Hit();
+		Give(GameData.incubator, 1, 2);
+		Stand(26f, 10f, 1f, 0f);
+		Hit();
+		Give(GameData.egg, 1, 3);
+		Hit();
+		Gc.map.SpawnUnit(24, 8, GameData.chicken);
+		Stand(20f, 17f, 0f, 1f);
+		Hit(3);
+		Player.MyTransform.position = new Vector3(12f, 25f, 0f);
+		Gc.QuickSave(false);
+		Gc.ReturnToMenu();
+		play.StartSlot(0);
+		Assert.Equal(new Vector2(12f, 25f), Player.MyPosition);
+		Assert.Equal(TilesetHelpers.Tilled, Tile(34, 16));
+		Assert.NotNull(At<PlantObject>(34f, 16f));
+		Assert.NotNull(At<Incubator>(27f, 10f));
+		Assert.Single(Live<HatchedUnit>());
+		Assert.Null(At<ItemObject>(20f, 18f));
+		Assert.NotNull(At<ItemObject>(14f, 18f));
+	}
+
+	[Fact]
+	public void TheDungeonSpawnsAndResetsWhenAllAreBack()
+	{
+		Gc.dungeonController.TurnOn();
+		Gc.dungeonController.InitDungeon(0);
+		Assert.Equal(new Vector2(2f, -38f), Player.MyPosition);
+		Assert.Equal(4, Live<Unit>().Count);
+		Player.MyTransform.position = new Vector3(20f, 16f, 0f);
+		play.Wait(6f);
+		Assert.Empty(Live<Unit>());
+	}
+
+	[Fact]
+	public void DeathDropsTheItemsUnlessARingOfDeathIsWorn()
+	{
+		Give(GameData.sword, 1);
+		Player.TakeDamage(1000, null, false, true);
+		play.Wait(0.5f);
+		Assert.True(Gc.hud.ui_Gameover.Active);
+		Assert.Null(Gc.hotkey.GetInventorySlot(0).item);
+		Assert.Contains(Live<LootItem>(), l => l.asset == GameData.sword);
+		Player.Respawn();
+		Assert.False(Gc.hud.ui_Gameover.Active);
+		Assert.Equal(Player.MaxHP, Player.HP);
+		Gc.equipment.EquipSlot(Gc.inventory.AddToInventory(GameData.ring, 1, new ItemProperties()), 2);
+		Give(GameData.axe, 1, 1);
+		Player.TakeDamage(1000, null, false, true);
+		play.Wait(0.5f);
+		Assert.Equal(GameData.axe, Gc.hotkey.GetInventorySlot(1).item);
+		Assert.False(Player.EquipmentPropertiesContain(ItemProperty.DropProtect));
+	}
+}
