@@ -184,6 +184,7 @@ public class GameController : MonoBehaviour
 		{
 			craftable.Save();
 			multiplayer.Save();
+			SaveController.instance.PrepareValidation();
 		}
 		if (showMessage)
 			hud.ui_Message.Show(Translations.kGameSaved, true);
