@@ -78,6 +78,7 @@ public class DungeonController : MonoBehaviour
     public void Reset(bool turnOff =false)
     {
         inDungeon = false;
+        GameController.instance.multiplayer.Dungeon = false;
         started = false;
         currentDungeon = 0;
         currentDungeonController = null;
@@ -193,6 +194,7 @@ public class DungeonController : MonoBehaviour
         currentDungeon = dungeon;
         started = true;
         inDungeon = true;
+        GameController.instance.multiplayer.Dungeon = true;
 
         currentDungeonController.InitDungeon();
         // The loop runs until stopped by tag, polling every 5 s and detecting only on the master.

@@ -32,11 +32,11 @@ public class UI_FriendRequest : MonoBehaviour {
 		var go = FastPoolManager.GetPool (prefab, true).FastInstantiate (null);
 		UI_FriendRequestRow friendRow = go.GetComponent<UI_FriendRequestRow> ();
 		friendRow.Init(player, accountId);
+		go.transform.SetParent (transform, false);
 		// Pooled rows can come back already in the list; this check avoids subscribing twice and
 		// adding a duplicate entry.
 		if (!friendRequest.Contains (friendRow)) {
 			friendRow.onHandled += Row_onHandled;
-			go.transform.SetParent (transform, false);
 			friendRequest.Add (friendRow);
 		}
 	}

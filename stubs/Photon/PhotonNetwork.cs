@@ -139,12 +139,15 @@ public class PhotonView : MonoBehaviour
 /// The local game server. Offline (not connected) the local player is master of its own world.
 /// ConnectUsingSettings connects and joins the lobby at once (OnConnectedToPhoton, OnJoinedLobby);
 /// FindFriends finds every friend offline (OnUpdatedFriendList); no room exists but the player's, so
-/// JoinRoom fails (OnPhotonJoinRoomFailed); Disconnect ends it (OnDisconnectedFromPhoton). Callbacks
-/// go by name to every active MonoBehaviour, as Photon sends them. A new scene starts offline.
+/// JoinRoom fails (OnPhotonJoinRoomFailed, a frame later, as the server answers); Disconnect ends it
+/// (OnDisconnectedFromPhoton). Callbacks go by name to every active MonoBehaviour, as Photon sends
+/// them. A new scene starts offline.
 /// </summary>
 public static class PhotonNetwork
 {
     static GameObject scene; // hidden marker: gone when a new scene starts
+    static Handler handler; // on the marker: runs the server's later answers
+    sealed class Handler : MonoBehaviour { }
     static PhotonPlayer localPlayer;
     static AuthenticationValues authValues;
     static bool isConnected;
@@ -156,6 +159,7 @@ public static class PhotonNetwork
         if (scene != null) return;
         scene = new GameObject("[PhotonNetwork]") { hideFlags = HideFlags.HideAndDontSave };
         UnityEngine.Object.DontDestroyOnLoad(scene);
+        handler = scene.AddComponent<Handler>();
         localPlayer = new PhotonPlayer(true, "");
         authValues = null;
         isConnected = false;
@@ -222,8 +226,14 @@ public static class PhotonNetwork
             return false;
         }
         Debug.Log("Photon: no room '" + roomName + "'");
-        Send("OnPhotonJoinRoomFailed", new object[] { (short)32758, "Game does not exist" });
+        handler.StartCoroutine(NextFrame(() => Send("OnPhotonJoinRoomFailed", new object[] { (short)32758, "Game does not exist" })));
         return true;
+    }
+
+    static System.Collections.IEnumerator NextFrame(Action answer)
+    {
+        yield return null;
+        answer();
     }
 
     public static void Destroy(GameObject targetGo) => UnityEngine.Object.Destroy(targetGo);
