@@ -178,6 +178,7 @@ public static partial class GameData
 		sword = Make<WeaponAsset>(30, "Sword", 50);
 		sword.Damage = 5;
 		sword.HP = 100;
+		sword.Exp = 10;
 		sword.Range = 0.3f;
 		sword.KnockBack = true;
 		sword.colliderOffset = new Vector3(0.4f, 0f, 0f);
@@ -208,6 +209,7 @@ public static partial class GameData
 		armor.Defense = 4;
 		ring = Make<AccessoryAsset>(42, "Ring of Death", 100);
 		ring.itemProperty = ItemProperty.DropProtect;
+		ring.deleteConfirmation = true;
 		shield = Make<AccessoryAsset>(43, "Shield", 50);
 		shield.shield = true;
 		shield.Defense = 2;

@@ -46,6 +46,18 @@ public class HudController : MonoBehaviour
 	{
 		fader.gameObject.SetActive(false);
 		GameController.instance.diamond.UpdateDiamonds();
+		GameController.instance.inventory.onShowMessage += InventoryMessage;
+		GameController.instance.inventory.onInventoryFull += InventoryFull;
+	}
+
+	void InventoryMessage(string msg)
+	{
+		ui_Message.Show(msg, true);
+	}
+
+	void InventoryFull(ObjectAsset item)
+	{
+		ui_Message.Show(Translations.kInventoryFullText, true);
 	}
 
 	/// <summary>

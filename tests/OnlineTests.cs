@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ControlFreak2;
 using ExitGames.Client.Photon.Chat;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,8 +17,7 @@ public class OnlineTests
 	public OnlineTests()
 	{
 		play = new Play();
-		play.StartSlot(0);
-		play.Call("UI_Confirm", "No");
+		play.StartWorld();
 		play.Call("UI_Multiplayer", "Show");
 		play.Call("UI_Multiplayer", "Connect");
 		play.Wait(0.5f);
@@ -175,14 +173,8 @@ public class OnlineTests
 
 	void HitArenaMaster()
 	{
-		play.Gc.player.MyTransform.position = new Vector3(13f, 24f, 0f);
-		CF2Input.SetAxis("WHorizontal", -1f);
-		play.Wait(0.5f);
-		CF2Input.SetAxis("WHorizontal", 0f);
-		CF2Input.SetButton("Attacking", true);
-		play.Wait(0.05f);
-		CF2Input.SetButton("Attacking", false);
-		play.Wait(0.5f);
+		play.Stand(13f, 24f, -1f, 0f);
+		play.Hit();
 		Assert.Equal("Are you ready?", Text("UI_Confirm/message"));
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using ControlFreak2;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +56,42 @@ public class Play
 			Call("UI_CharacterCreate", "Create");
 		}
 		Wait(1f);
+	}
+
+	/// <summary>
+	/// Starts slot 0 with the wild spawns off and the tutorial's first prompt declined.
+	/// </summary>
+	public void StartWorld()
+	{
+		foreach (WorldSpawnAsset.FloorSpawn floor in GameData.spawns.spawns)
+			floor.limit = 0;
+		StartSlot(0);
+		EngineHost.Call("UI_Confirm", "No");
+		Wait(0.5f);
+	}
+
+	/// <summary>
+	/// Puts the player at (x, y) and turns it with the aim stick to face that way.
+	/// </summary>
+	public void Stand(float x, float y, float faceX, float faceY)
+	{
+		Gc.player.MyTransform.position = new Vector3(x, y, 0f);
+		CF2Input.SetAxis("WHorizontal", faceX);
+		CF2Input.SetAxis("WVertical", faceY);
+		Wait(0.5f);
+		CF2Input.SetAxis("WHorizontal", 0f);
+		CF2Input.SetAxis("WVertical", 0f);
+	}
+
+	/// <summary>
+	/// Presses and releases the attack button: the held item acts once.
+	/// </summary>
+	public void Hit()
+	{
+		CF2Input.SetButton("Attacking", true);
+		Wait(0.05f);
+		CF2Input.SetButton("Attacking", false);
+		Wait(0.5f);
 	}
 
 	/// <summary>

@@ -27,8 +27,7 @@ public class ServiceTests
 	public void OnlyAnAdSpinOfTheWheelGivesAPrize()
 	{
 		Play play = new Play();
-		play.StartSlot(0);
-		EngineHost.Call("UI_Confirm", "No");
+		play.StartWorld();
 		play.Call("GameController", "ShowSpin");
 		Assert.True(EngineHost.Find("Hud/mainSpinButton").activeSelf);
 		play.Call("UI_GiftSpin", "Show");
@@ -73,8 +72,7 @@ public class ServiceTests
 	public void DuskDarkensTheSurfaceAndPlaysTheNightMusic()
 	{
 		Play play = new Play();
-		play.StartSlot(0);
-		EngineHost.Call("UI_Confirm", "No");
+		play.StartWorld();
 		SpriteRenderer fov = EngineHost.Find("FovController").GetComponent<SpriteRenderer>();
 		Assert.False(fov.enabled);
 		play.Wait((19 - 8) * TimeController.Instance.HourInSeconds);

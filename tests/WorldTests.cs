@@ -16,11 +16,7 @@ public class WorldTests
 	public WorldTests()
 	{
 		play = new Play();
-		foreach (WorldSpawnAsset.FloorSpawn floor in GameData.spawns.spawns)
-			floor.limit = 0;
-		play.StartSlot(0);
-		EngineHost.Call("UI_Confirm", "No");
-		play.Wait(0.5f);
+		play.StartWorld();
 	}
 
 	void Give(ObjectAsset item, int qty, int slot = 0)
@@ -33,23 +29,13 @@ public class WorldTests
 
 	void Stand(float x, float y, float faceX, float faceY)
 	{
-		Player.MyTransform.position = new Vector3(x, y, 0f);
-		CF2Input.SetAxis("WHorizontal", faceX);
-		CF2Input.SetAxis("WVertical", faceY);
-		play.Wait(0.5f);
-		CF2Input.SetAxis("WHorizontal", 0f);
-		CF2Input.SetAxis("WVertical", 0f);
+		play.Stand(x, y, faceX, faceY);
 	}
 
 	void Hit(int times = 1)
 	{
 		for (int i = 0; i < times; i++)
-		{
-			CF2Input.SetButton("Attacking", true);
-			play.Wait(0.05f);
-			CF2Input.SetButton("Attacking", false);
-			play.Wait(0.5f);
-		}
+			play.Hit();
 	}
 
 	void Walk(string axis, float value, float seconds)
