@@ -139,17 +139,34 @@ public class WorldTests
 		play.NoExceptions();
 	}
 
-	[Fact]
-	public void FishBiteAtWaterAndAreLanded()
+	/// <summary>
+	/// Casts at the water, then tilts the device toward the bar's target (or away from it) each
+	/// frame until the fish is landed or gets away.
+	/// </summary>
+	void Fish(bool follow)
 	{
+		Give(GameData.fishingRod, 1);
+		Stand(20f, 14.2f, 0f, -1f);
+		Hit();
+		for (int i = 0; i < 3000 && Gc.fishing.Fishing; i++)
+		{
+			float gap = Gc.fishing.target.localPosition.x - Gc.fishing.ball.localPosition.x;
+			Input.acceleration = new Vector3(follow ? Mathf.Clamp(gap * 0.5f, -1f, 1f) : (gap > 0f ? -1f : 1f), 0f, 0f);
+			play.Wait(1f / 30f);
+		}
+		Input.acceleration = Vector3.zero;
+	}
+
+	[Fact]
+	public void TiltingOntoTheTargetLandsTheFishAndOffItLetsItGo()
+	{
+		Fish(false);
+		Assert.Contains("Message: The treasure unhooked..", play.Log.ToString());
+		Assert.DoesNotContain(Live<LootItem>(), l => l.asset == GameData.fish);
 		bool landed = false;
 		for (int i = 0; i < 10 && !landed; i++)
 		{
-			Give(GameData.fishingRod, 1);
-			Stand(20f, 14.2f, 0f, -1f);
-			Hit();
-			Gc.fishing.Hit(true);
-			play.Wait(4f);
+			Fish(true);
 			landed = Live<LootItem>().Exists(l => l.asset == GameData.fish);
 		}
 		Assert.True(landed);

@@ -167,6 +167,7 @@ namespace UnityEngine
             sb.Append(' ', depth * 2).Append(head ?? g.name);
             if (head == null && !activeOnly && !g.activeSelf) sb.Append(" [inactive]");
             if (!(g.transform is RectTransform) && g.transform.parentT == null || g.GetComponent<SpriteRenderer>() != null) sb.Append(" at " + P(g.transform.position));
+            else if (g.GetComponent<Image>() != null && g.transform.localPosition != Vector3.zero) sb.Append(" at " + P(g.transform.localPosition));
             sb.AppendLine(details).Append(children);
             return true;
         }
