@@ -258,6 +258,7 @@ public class WorldTests
 		Assert.Null(At<ItemObject>(20f, 18f));
 		play.Wait(1f);
 		Assert.True(EngineHost.Find("FovController").GetComponent<SpriteRenderer>().enabled);
+		Assert.Contains("Audio: music CaveMusic", play.Log.ToString());
 		Hit();
 		Assert.Equal(0, Gc.map.CurrentFloor);
 		Assert.NotNull(At<ItemObject>(20f, 18f));
