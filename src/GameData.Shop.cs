@@ -13,7 +13,8 @@ public static partial class GameData
 	{
 		farmingShop = new IAPAsset[] { Offer(seed, 5, 20), Offer(carrot, 1, 10), Offer(feeder, 1, 150) };
 		craftingShop = new IAPAsset[] { Offer(wood, 10, 30), Offer(stone, 10, 30), Offer(storageChest, 1, 20, wood) };
-		equipShop = new IAPAsset[] { Offer(helmet, 1, 150), Offer(arrow, 20, 40), Offer(key, 1, 5, diamond), Offer(enchantWeapon, 1, 10, diamond), Offer(shield, 1, 20, wood) };
+		equipShop = new IAPAsset[] { Offer(helmet, 1, 150), Offer(arrow, 20, 40), Offer(key, 1, 5, diamond), Offer(enchantWeapon, 1, 10, diamond), Offer(shield, 1, 20, wood),
+			Offer(enchantArmor, 1, 10, diamond), Offer(fireScroll, 1, 10, diamond), Offer(immunePoison, 1, 5, diamond), Offer(repairKit, 1, 60) };
 		npcShop = new IAPAsset[] { Offer(seed, 5, 20), Offer(recipePage, 1, 2, diamond), Offer(arrow, 20, 10, wood) };
 
 		mainQuest = Quest(600, "Supplies", "Bring wood and stone for the village.", null, lockedChest, 1, wood, 10, stone, 5);

@@ -250,7 +250,7 @@ public static partial class GameData
 
 		spawns = ScriptableObject.CreateInstance<WorldSpawnAsset>();
 		spawns.spawns = new WorldSpawnAsset.FloorSpawn[] {
-			FloorSpawn(6, new ItemDrop[] { Drop(slime, 0.6f), Drop(archer, 0.4f), Drop(shopNpc, 0.5f), Drop(scribe, 0.5f) },
+			FloorSpawn(6, new ItemDrop[] { Drop(slime, 0.6f), Drop(archer, 0.4f), Drop(shopNpc, 0.5f), Drop(scribe, 0.5f), Drop(chicken, 0.5f) },
 				new ItemDrop[] { Drop(slime, 0.8f), Drop(archer, 0.6f), Drop(necromancer, 0.5f) }),
 			FloorSpawn(8, new ItemDrop[] { Drop(slime, 0.8f), Drop(archer, 0.6f), Drop(necromancer, 0.4f) },
 				new ItemDrop[] { Drop(slime, 0.8f), Drop(archer, 0.6f), Drop(necromancer, 0.4f) }) };

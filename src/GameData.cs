@@ -258,12 +258,25 @@ public static partial class GameData
 			Recipe<CraftingRecipeAsset>(6, craftTable, 1, 0, wood, 5),
 			Recipe<CraftingRecipeAsset>(7, storageChest, 1, 0, wood, 8),
 			Recipe<CraftingRecipeAsset>(8, arrow, 10, 0, wood, 1, stone, 1),
-			Recipe<CraftingRecipeAsset>(9, stew, 1, 1, fish, 1, carrot, 2));
+			Recipe<CraftingRecipeAsset>(9, stew, 1, 1, fish, 1, carrot, 2),
+			Recipe<CraftingRecipeAsset>(10, hoe, 1, 0, wood, 2, stone, 1),
+			Recipe<CraftingRecipeAsset>(11, shovel, 1, 0, wood, 1, stone, 2),
+			Recipe<CraftingRecipeAsset>(12, fishingRod, 1, 0, wood, 3),
+			Recipe<CraftingRecipeAsset>(13, bucket, 1, 0, wood, 4),
+			Recipe<CraftingRecipeAsset>(14, medKit, 1, 0, carrot, 3),
+			Recipe<CraftingRecipeAsset>(15, bed, 1, 0, wood, 6));
 		tableList = List<CustomCraftingRecipeAssetList>(
 			Recipe<CraftingRecipeAsset>(20, bow, 1, 0, wood, 5),
-			Recipe<CraftingRecipeAsset>(21, staff, 1, 1, wood, 5, diamond, 1),
+			Recipe<CraftingRecipeAsset>(21, staff, 1, 1, wood, 5, silver, 1),
 			Recipe<CraftingRecipeAsset>(22, incubator, 1, 0, wood, 4, stone, 4),
-			Recipe<CraftingRecipeAsset>(23, feeder, 1, 0, wood, 4));
+			Recipe<CraftingRecipeAsset>(23, feeder, 1, 0, wood, 4),
+			Recipe<CraftingRecipeAsset>(24, armor, 1, 0, stone, 8),
+			Recipe<CraftingRecipeAsset>(25, ring, 1, 0, gold, 1),
+			Recipe<CraftingRecipeAsset>(26, horse, 1, 0, carrot, 10),
+			Recipe<CraftingRecipeAsset>(27, whistle, 1, 0, wood, 2, silver, 1),
+			Recipe<CraftingRecipeAsset>(28, sprinkler, 1, 0, stone, 4, wood, 2),
+			Recipe<CraftingRecipeAsset>(29, resStone, 1, 0, stone, 10, silver, 2),
+			Recipe<CraftingRecipeAsset>(31, adChest, 1, 0, wood, 4));
 		craftTable.customCraftList = tableList;
 		incubatorList = List<CraftingRecipeAssetList>(Recipe<CraftingRecipeAsset>(30, egg, 1, 0, egg, 1));
 		incubator.recipes = incubatorList;

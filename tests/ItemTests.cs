@@ -165,7 +165,7 @@ public class ItemTests
 		Assert.Equal(GameData.sword, Inv(0).item);
 		Assert.Equal(GameData.sword.Exp, craftExp);
 		Assert.Equal("Wood x7|Stone x2", Row(Grid[0], Grid[1]));
-		Assert.EndsWith(" 1/14", Text("UI_Craftable/discovered"));
+		Assert.EndsWith(" 1/" + GameData.allRecipes.items.Length, Text("UI_Craftable/discovered"));
 		play.Call("Hud", "ToggleInventory");
 		play.Wait(0.5f);
 		Assert.Equal(7, Qty(GameData.wood));

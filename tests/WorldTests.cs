@@ -140,8 +140,8 @@ public class WorldTests
 	}
 
 	/// <summary>
-	/// Casts at the water, then tilts the device toward the bar's target (or away from it) each
-	/// frame until the fish is landed or gets away.
+	/// Casts at the water, then tilts the device toward the bar's target (or to the end far from
+	/// it) each frame until the fish is landed or gets away.
 	/// </summary>
 	void Fish(bool follow)
 	{
@@ -151,7 +151,7 @@ public class WorldTests
 		for (int i = 0; i < 3000 && Gc.fishing.Fishing; i++)
 		{
 			float gap = Gc.fishing.target.localPosition.x - Gc.fishing.ball.localPosition.x;
-			Input.acceleration = new Vector3(follow ? Mathf.Clamp(gap * 0.5f, -1f, 1f) : (gap > 0f ? -1f : 1f), 0f, 0f);
+			Input.acceleration = new Vector3(follow ? Mathf.Clamp(gap * 0.5f, -1f, 1f) : (Gc.fishing.target.localPosition.x > 0f ? -1f : 1f), 0f, 0f);
 			play.Wait(1f / 30f);
 		}
 		Input.acceleration = Vector3.zero;
