@@ -303,6 +303,12 @@ public class WorldTests
 		Player.MyTransform.position = new Vector3(20f, 16f, 0f);
 		play.Wait(6f);
 		Assert.Empty(Live<Unit>());
+		for (int i = 0; i < 20; i++)
+			Gc.level.GainExp((LevelSkills)(i % 4), 200);
+		Assert.True(Gc.level.Level > 20);
+		Gc.dungeonController.InitDungeon(0);
+		Assert.Empty(Live<Unit>());
+		Assert.Equal(new Vector2(20f, 16f), Player.MyPosition);
 	}
 
 	[Fact]
