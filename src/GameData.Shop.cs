@@ -51,12 +51,7 @@ public static partial class GameData
 		quest.prerequisite = prerequisite;
 		quest.reward = reward;
 		quest.rewardQty = rewardQty;
-		quest.required = new ItemRequirement[required.Length / 2];
-		for (int i = 0; i < quest.required.Length; i++)
-		{
-			quest.required[i].item = (ObjectAsset)required[2 * i];
-			quest.required[i].quantity = (int)required[2 * i + 1];
-		}
+		quest.required = Requirements(required);
 		return quest;
 	}
 }

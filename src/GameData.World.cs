@@ -40,11 +40,7 @@ public static partial class GameData
 
 	static T Unit<T>(int id, string title, int hp, int damage, float speed, float sight, float range, int despawn, params ItemDrop[] drops) where T : UnitAsset
 	{
-		T u = ScriptableObject.CreateInstance<T>();
-		u.name = title;
-		u.id = id;
-		u.titleKey = title;
-		u.sprite = GameStart.Blank(title);
+		T u = Make<T>(id, title);
 		u.HP = hp;
 		u.Damage = damage;
 		u.MoveSpeed = speed;

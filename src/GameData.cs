@@ -108,14 +108,23 @@ public static partial class GameData
 		recipe.productAsset = product;
 		recipe.Quantity = count;
 		recipe.LevelRequired = level;
-		recipe.required = new ItemRequirement[required.Length / 2];
-		for (int i = 0; i < recipe.required.Length; i++)
-		{
-			recipe.required[i].item = (ObjectAsset)required[2 * i];
-			recipe.required[i].quantity = (int)required[2 * i + 1];
-		}
+		recipe.required = Requirements(required);
 		recipes.Add(recipe);
 		return recipe;
+	}
+
+	/// <summary>
+	/// Item requirements from pairs of item and quantity.
+	/// </summary>
+	static ItemRequirement[] Requirements(object[] pairs)
+	{
+		ItemRequirement[] required = new ItemRequirement[pairs.Length / 2];
+		for (int i = 0; i < required.Length; i++)
+		{
+			required[i].item = (ObjectAsset)pairs[2 * i];
+			required[i].quantity = (int)pairs[2 * i + 1];
+		}
+		return required;
 	}
 
 	static T List<T>(params CraftingRecipeAsset[] list) where T : CraftingRecipeAssetList

@@ -26,6 +26,7 @@ public class UI_Confirm : UI_Panel
 
 	protected override void Setup()
 	{
+		useCanvas = true;
 		CanvasOn(false);
 	}
 
@@ -40,18 +41,6 @@ public class UI_Confirm : UI_Panel
 		this.no = no;
 		this.close = close;
 		Show();
-	}
-
-	protected override void ShowPanel()
-	{
-		base.ShowPanel();
-		CanvasOn(true);
-	}
-
-	protected override void HidePanel()
-	{
-		base.HidePanel();
-		CanvasOn(false);
 	}
 
 	public void Yes()

@@ -21,6 +21,7 @@ public class UI_Craftable : UI_Panel
 
 	protected override void Setup()
 	{
+		useCanvas = true;
 		CanvasOn(false);
 		infoBox.SetActive(false);
 	}
@@ -85,16 +86,9 @@ public class UI_Craftable : UI_Panel
 		infoBox.SetActive(false);
 	}
 
-	protected override void ShowPanel()
-	{
-		base.ShowPanel();
-		CanvasOn(true);
-	}
-
 	protected override void HidePanel()
 	{
 		base.HidePanel();
-		CanvasOn(false);
 		infoBox.SetActive(false);
 	}
 }

@@ -17,6 +17,7 @@ public class UI_Storage : UI_Panel
 
 	protected override void Setup()
 	{
+		useCanvas = true;
 		CanvasOn(false);
 	}
 
@@ -54,18 +55,6 @@ public class UI_Storage : UI_Panel
 			this.slots[i].gameObject.SetActive(i < count);
 		this.title.text = title;
 		Show();
-	}
-
-	protected override void ShowPanel()
-	{
-		base.ShowPanel();
-		CanvasOn(true);
-	}
-
-	protected override void HidePanel()
-	{
-		base.HidePanel();
-		CanvasOn(false);
 	}
 
 	public void DeselectAllBut(int slot)

@@ -17,6 +17,7 @@ public class UI_Treasure : UI_Panel
 
 	protected override void Setup()
 	{
+		useCanvas = true;
 		CanvasOn(false);
 	}
 
@@ -52,17 +53,5 @@ public class UI_Treasure : UI_Panel
 		}
 		if (onItemSelected != null)
 			onItemSelected(treasures[slot]);
-	}
-
-	protected override void ShowPanel()
-	{
-		base.ShowPanel();
-		CanvasOn(true);
-	}
-
-	protected override void HidePanel()
-	{
-		base.HidePanel();
-		CanvasOn(false);
 	}
 }
