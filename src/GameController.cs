@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 
@@ -67,6 +69,26 @@ public class GameController : MonoBehaviour
 			SetGUID(Guid.NewGuid().ToString());
 	}
 
+	IEnumerator Start()
+	{
+		do
+			yield return null;
+		while (!ServerController.IsUpdated);
+		UpdateRequired();
+	}
+
+	/// <summary>
+	/// True, with the update message shown, when the server forces an update to a newer version
+	/// than this build; its button opens the store page.
+	/// </summary>
+	bool UpdateRequired()
+	{
+		if (!ServerController.ForceUpdate || ServerController.ServerVersion <= float.Parse(Definitions.AppBuildVersion, CultureInfo.InvariantCulture))
+			return false;
+		hud.ui_Confirm.ShowConfirm(lang.Translate(Translations.kUpdateRequired), Rate, lang.Translate(Translations.kUpdateNow), null, null, null, false, false);
+		return true;
+	}
+
 	/// <summary>
 	/// The free build: purchases stay unpaid and the free saves are used.
 	/// </summary>
@@ -132,7 +154,7 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	public void PlaySlot(int slot)
 	{
-		if (playing)
+		if (playing || UpdateRequired())
 			return;
 		gameSlot = slot;
 		if (!ES2.Exists(Definitions.kSavePath_g + "&tag=firstg"))

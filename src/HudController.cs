@@ -40,6 +40,7 @@ public class HudController : MonoBehaviour
 	public UI_MultiplayerOptions ui_MultiplayerOptions;
 	public TextMeshProUGUI ui_Diamonds;
 	public GameObject menu;
+	public GameObject gameButtons;
 	public Image fader;
 
 	void Start()
@@ -75,6 +76,7 @@ public class HudController : MonoBehaviour
 	public void ShowMenu(bool show)
 	{
 		menu.SetActive(show);
+		gameButtons.SetActive(!show);
 		ui_Options.ShowReturnToMenuButton(!show);
 	}
 

@@ -12,8 +12,8 @@ using System.Web;
 
 /// <summary>
 /// Answers by the request's file name:
-/// check.php      -> "unixTime,version,0,clientIP,0,0,1" (time now; version = the query's v; flags:
-///                   force update no, Google block no, interstitial no, custom log yes);
+/// check.php      -> "unixTime,version,force,clientIP,0,0,1" (time now; version = Version, else the
+///                   query's v; force = ForceUpdate; flags: Google block no, interstitial no, custom log yes);
 /// PSG3V.php      -> keeps the uploaded file (field "data") under its "webfilename" in Uploads and in
 ///                   DATA/backend/uploads/; answers "OK";
 /// PSG3Restored.php -> keeps (aid, uid) in Restores; answers "OK";
@@ -28,6 +28,10 @@ public static class GameBackend
     public static readonly ConcurrentDictionary<string, byte[]> Uploads = new ConcurrentDictionary<string, byte[]>();
     public static readonly ConcurrentQueue<KeyValuePair<string, string>> Restores = new ConcurrentQueue<KeyValuePair<string, string>>();
     public static readonly ConcurrentQueue<KeyValuePair<string, string>> Validations = new ConcurrentQueue<KeyValuePair<string, string>>();
+
+    /// <summary>The check's server version (null: the client's) and force-update flag; GAME_BACKEND_VERSION and GAME_BACKEND_FORCE_UPDATE=1 set them.</summary>
+    public static string Version = Environment.GetEnvironmentVariable("GAME_BACKEND_VERSION");
+    public static bool ForceUpdate = Environment.GetEnvironmentVariable("GAME_BACKEND_FORCE_UPDATE") == "1";
 
     /// <summary>Base URL ("http://127.0.0.1:PORT"), null until started.</summary>
     public static string Url { get; private set; }
@@ -81,10 +85,10 @@ public static class GameBackend
             switch (Path.GetFileName(rq.Url.AbsolutePath).ToLowerInvariant())
             {
                 case "check.php":
-                    var v = rq.QueryString["v"];
+                    var v = Version ?? rq.QueryString["v"];
                     reply = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ","
                         + (float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _) ? v : "0")
-                        + ",0," + rq.RemoteEndPoint.Address + ",0,0,1";
+                        + (ForceUpdate ? ",1," : ",0,") + rq.RemoteEndPoint.Address + ",0,0,1";
                     break;
                 case "psg3v.php":
                     var name = Path.GetFileName(fields["webfilename"] ?? "");

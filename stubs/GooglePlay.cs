@@ -99,7 +99,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
     /// <summary>
     /// Saved games as files DATA/cloud/&lt;name&gt; (the metadata update is not kept). Every call
     /// needs the signed-in user (else AuthenticationError) and answers at once; opening a missing
-    /// game opens it empty, and reading it gives no bytes.
+    /// game opens it empty, reading it gives no bytes and deleting it does nothing.
     /// </summary>
     sealed class SavedGameFiles : ISavedGameClient
     {
@@ -140,7 +140,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
         public void Delete(ISavedGameMetadata metadata)
         {
-            if (Status(metadata) != SavedGameRequestStatus.Success) return;
+            if (Status(metadata) != SavedGameRequestStatus.Success || !File.Exists(PathOf(metadata))) return;
             File.Delete(PathOf(metadata));
             Debug.Log("Cloud: deleted " + metadata.Filename);
         }

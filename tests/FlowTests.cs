@@ -8,23 +8,26 @@ public class FlowTests
 	public void NewSlotCreatesTheCharacterAndTheNextStartLoadsIt()
 	{
 		Play play = new Play();
-		play.Call("GameController", "PlaySlot", "0");
+		play.Call("Slot1", "onClick");
 		play.Wait(1f);
 		Assert.True(play.Gc.hud.ui_CharacterCreate.Active);
 		Assert.Equal(0.01f, Time.timeScale);
-		play.Call("UI_CharacterCreate", "PrevHair");
+		play.Call("prevHairButton", "onClick");
 		Assert.Equal("Hair_3", EngineHost.Find("UI_CharacterCreate/hair").GetComponent<UnityEngine.UI.Image>().sprite.name);
-		play.Call("UI_CharacterCreate", "NextHair");
-		play.Call("UI_CharacterCreate", "NextFace");
+		play.Call("nextHairButton", "onClick");
+		play.Call("nextFaceButton", "onClick");
 		Assert.Equal("Face_1", EngineHost.Find("UI_CharacterCreate/face").GetComponent<UnityEngine.UI.Image>().sprite.name);
 		EngineHost.Type("nameInput", "Ann");
-		play.Call("UI_CharacterCreate", "Create");
+		play.Call("createButton", "onClick");
 		Assert.False(play.Gc.hud.ui_CharacterCreate.Active);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(new[] { "0", "1", "Ann" }, ES2.LoadArray<string>(play.Gc.SlotSavePath + "&tag=pAsset")[0..3]);
 
-		play.Gc.ReturnToMenu();
-		play.Call("GameController", "PlaySlot", "0");
+		play.Call("UI_Confirm/noButton", "onClick");
+		play.Call("OptionsButton", "onClick");
+		play.Call("returnToMenu", "onClick");
+		Assert.False(play.Gc.IsPlaying());
+		play.Call("Slot1", "onClick");
 		play.Wait(1f);
 		Assert.False(play.Gc.hud.ui_CharacterCreate.Active);
 		Assert.Equal("Ann", play.Gc.character.CharName);
@@ -112,10 +115,14 @@ public class FlowTests
 		Assert.Equal(0, PlayerPrefs.GetInt("music", 1));
 		play.Call("UI_Options", "Sound");
 		Assert.Equal(1, PlayerPrefs.GetInt("sound", 1));
-		for (int i = 0; i < 4; i++)
+		TMPro.TextMeshProUGUI title = EngineHost.Find("UI_Options/Title").GetComponent<TMPro.TextMeshProUGUI>();
+		for (int i = 1; i < 9; i++)
+		{
 			play.Call("UI_Options", "Language");
-		Assert.Equal(4, PlayerPrefs.GetInt("current_lang", 0));
-		Assert.Equal("Opciones", EngineHost.Find("UI_Options/Title").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.NotEqual("Options", title.text);
+			if (i == 4)
+				Assert.Equal("Opciones", title.text);
+		}
 		play.Call("UI_Options", "Support");
 		Assert.Contains("Open URL: mailto:support@game-backend.example", play.Log.ToString());
 	}

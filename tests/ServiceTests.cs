@@ -49,6 +49,7 @@ public class ServiceTests
 		Assert.True(ServerController.IsUpdated);
 		Assert.False(Helpers.TimeHacker());
 		play.Call("UI_Options", "GoogleSignin");
+		play.Call("UI_Options", "ClearCloud");
 		play.Call("UI_Options", "SaveCloud");
 		Assert.Contains("Message: Cloud Failed", play.Log.ToString());
 		play.Call("UI_Options", "LoadCloud");
@@ -66,6 +67,28 @@ public class ServiceTests
 		Assert.True(GameBackend.Uploads.ContainsKey(account + "_S1"));
 		Assert.True(GameBackend.Uploads.ContainsKey(account + "_SG"));
 		Assert.Contains(GameBackend.Validations, v => v.Key == play.Gc.UID && v.Value.Contains("\"1000001\":"));
+	}
+
+	[Fact]
+	public void AForcedUpdateToANewerVersionHoldsTheGameAtTheMenu()
+	{
+		GameBackend.Version = "1.5";
+		GameBackend.ForceUpdate = true;
+		try
+		{
+			Play play = new Play();
+			Assert.Equal("Update is required", EngineHost.Find("UI_Confirm/message").GetComponent<TMPro.TextMeshProUGUI>().text);
+			play.Call("UI_Confirm", "Yes");
+			Assert.Contains("Open URL: market://details", play.Log.ToString());
+			play.Call("Slot1", "onClick");
+			Assert.False(play.Gc.IsPlaying());
+			Assert.True(play.Gc.hud.ui_Confirm.Active);
+		}
+		finally
+		{
+			GameBackend.Version = null;
+			GameBackend.ForceUpdate = false;
+		}
 	}
 
 	[Fact]
