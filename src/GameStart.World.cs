@@ -12,7 +12,7 @@ public static partial class GameStart
 	/// </summary>
 	static void BuildWorld(GameController gc)
 	{
-		worldPrefabs = new GameObject("WorldPrefabs").transform;
+		worldPrefabs = new GameObject("Resources").transform;
 		worldPrefabs.gameObject.SetActive(false);
 		GameObject root = new GameObject("Map");
 		root.SetActive(false);

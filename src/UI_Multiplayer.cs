@@ -1,13 +1,17 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The online menu: connect to the lobby, the friends list, the lobby chat and leaving. The
-/// connect mask covers the screen while a connection or a join is under way.
+/// The online menu: connect to the lobby, host the player's world as a room, the friends list, the
+/// lobby chat and leaving. The connect mask covers the screen while a connection or a join is under
+/// way.
 /// </summary>
 public class UI_Multiplayer : UI_Panel
 {
 	[SerializeField]
 	private GameObject connectMask;
+	[SerializeField]
+	private Button hostButton;
 
 	void Start()
 	{
@@ -40,6 +44,17 @@ public class UI_Multiplayer : UI_Panel
 		GameController.instance.sound.PlayClick();
 		ShowConnectMask();
 		GameController.instance.networkController.Connect();
+	}
+
+	/// <summary>
+	/// Opens the player's world as a room named by its UID, the id friends find it by; the player
+	/// plays on there as master.
+	/// </summary>
+	public void Host()
+	{
+		GameController.instance.sound.PlayClick();
+		if (PhotonNetwork.CreateRoom(GameController.instance.UID))
+			ShowConnectMask();
 	}
 
 	public void Friends()

@@ -213,4 +213,23 @@ public class OnlineTests
 		Assert.False(play.Gc.pvpArenaController.BattleMode);
 		play.NoExceptions();
 	}
+
+	[Fact]
+	public void AHostedRoomIsClosedToFourByTheDungeonAndReopenedByADeath()
+	{
+		play.Call("UI_Multiplayer/hostButton", "onClick");
+		play.Wait(0.1f);
+		Assert.True(play.Gc.multiplayer.online && play.Gc.multiplayer.IsMaster && !Hud.ui_Multiplayer.Active);
+		Assert.Equal(play.Gc.UID, PhotonNetwork.room.name);
+		play.Gc.dungeonController.TurnOn();
+		play.Gc.dungeonController.InitDungeon(0);
+		Assert.Equal(4, Object.FindObjectsOfType<Unit>().Length);
+		Assert.False(PhotonNetwork.room.open);
+		Assert.Equal(4, PhotonNetwork.room.maxPlayers);
+		play.Gc.player.TakeDamage(10000, null);
+		Assert.True(PhotonNetwork.room.open);
+		play.Call("UI_Multiplayer", "Leave");
+		Assert.False(play.Gc.multiplayer.inRoom);
+		play.NoExceptions();
+	}
 }

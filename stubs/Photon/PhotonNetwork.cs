@@ -53,10 +53,14 @@ public class PhotonPlayer
     public override string ToString() => "'" + name + "'";
 }
 
+/// <summary>A room of the server; changes to who may join are logged as the server takes them.</summary>
 public class Room
 {
-    public bool open = true;
-    public int maxPlayers;
+    bool isOpen = true;
+    int max;
+    public string name;
+    public bool open { get => isOpen; set { isOpen = value; Debug.Log("Photon: room '" + name + "' " + (value ? "open" : "closed")); } }
+    public int maxPlayers { get => max; set { max = value; Debug.Log("Photon: room '" + name + "' takes at most " + value + " players"); } }
 }
 
 public class FriendInfo
@@ -138,10 +142,11 @@ public class PhotonView : MonoBehaviour
 /// <summary>
 /// The local game server. Offline (not connected) the local player is master of its own world.
 /// ConnectUsingSettings connects and joins the lobby at once (OnConnectedToPhoton, OnJoinedLobby);
-/// FindFriends finds every friend offline (OnUpdatedFriendList); no room exists but the player's, so
-/// JoinRoom fails (OnPhotonJoinRoomFailed, a frame later, as the server answers); Disconnect ends it
-/// (OnDisconnectedFromPhoton). Callbacks go by name to every active MonoBehaviour, as Photon sends
-/// them. A new scene starts offline.
+/// FindFriends finds every friend offline (OnUpdatedFriendList); CreateRoom makes the player's own
+/// room, which it joins as master alone (OnCreatedRoom, OnJoinedRoom, a frame later); no room exists
+/// but the player's, so JoinRoom fails (OnPhotonJoinRoomFailed, a frame later, as the server
+/// answers); Disconnect ends it (OnLeftRoom in a room, OnDisconnectedFromPhoton). Callbacks go by
+/// name to every active MonoBehaviour, as Photon sends them. A new scene starts offline.
 /// </summary>
 public static class PhotonNetwork
 {
@@ -227,6 +232,23 @@ public static class PhotonNetwork
         }
         Debug.Log("Photon: no room '" + roomName + "'");
         handler.StartCoroutine(NextFrame(() => Send("OnPhotonJoinRoomFailed", new object[] { (short)32758, "Game does not exist" })));
+        return true;
+    }
+
+    public static bool CreateRoom(string roomName)
+    {
+        if (!connected || inRoom)
+        {
+            Debug.LogError("Photon: CreateRoom needs a connection, outside a room");
+            return false;
+        }
+        handler.StartCoroutine(NextFrame(() =>
+        {
+            currentRoom = new Room { name = roomName };
+            Debug.Log("Photon: created room '" + roomName + "', joined as master");
+            Send("OnCreatedRoom");
+            Send("OnJoinedRoom");
+        }));
         return true;
     }
 

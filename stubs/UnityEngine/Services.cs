@@ -128,7 +128,8 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    // Text resources are embedded in the game assembly as "Resources/<path>.<ext>"; other assets load as blank placeholders.
+    // Text resources are embedded in the game assembly as "Resources/<path>.<ext>"; prefabs are the scene's objects under
+    // its root "Resources"; other assets load as blank placeholders.
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
@@ -141,6 +142,7 @@ namespace UnityEngine
             if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1) { name = last }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 100f, last);
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(1, 1) { name = last };
             if (type == typeof(Material)) return new Material { name = last };
+            if (type == typeof(GameObject)) return EngineHost.Find("Resources/" + name);
             return null;
         }
 
