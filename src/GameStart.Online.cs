@@ -27,7 +27,6 @@ public static partial class GameStart
 		Set(hud.ui_Emotes, "emotes", Blanks("emote", 8));
 		hud.ui_Leaderboard = OnlinePanel<UI_Leaderboard>(parent, null);
 		hud.ui_Multiplayer = OnlinePanel<UI_Multiplayer>(parent, null);
-		hud.ui_Multiplayer.transform.Find("hostButton").GetComponent<Button>().onClick.AddListener(hud.ui_Multiplayer.Host);
 		hud.ui_MultiplayerOptions = OnlinePanel<UI_MultiplayerOptions>(parent, null);
 	}
 
