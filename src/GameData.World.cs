@@ -62,6 +62,8 @@ public static partial class GameData
 			tileset.Tiles.Add(new Tile());
 		Tile tile = tileset.Tiles[id];
 		tile.paramContainer.AddParam(Definitions.kTileWalkable, walkable);
+		// What units may not walk on stops bodies too, but for water, which the player wades.
+		tile.collData.type = walkable || TilesetHelpers.IsWater(id) ? eTileCollider.None : eTileCollider.Full;
 		for (int i = 0; i < parameters.Length; i += 2)
 			tile.paramContainer.AddParam((string)parameters[i], parameters[i + 1]);
 		tileOfChar[c] = id;

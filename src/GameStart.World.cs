@@ -68,6 +68,8 @@ public static partial class GameStart
 	static Tilemap Tiles(string name, Transform parent, string[] rows)
 	{
 		Tilemap map = Node(name, parent).AddComponent<Tilemap>();
+		// Cells are centred on whole world positions, as the map code reads them.
+		map.transform.localPosition = new Vector3(-0.5f, -0.5f, 0f);
 		map.Tileset = GameData.tileset;
 		map.SetMapBounds(rows[0].Length, rows.Length);
 		for (int r = 0; r < rows.Length; r++)

@@ -1,6 +1,7 @@
 // Stand-in for Super Tilemap Editor (CreativeSpore.SuperTilemapEditor): a Tilemap is a grid of
 // GridWidth x GridHeight cells of tile data (the tile id, or empty), read against its Tileset,
-// whose tiles carry named parameters.
+// whose tiles carry named parameters and collider data. Cell (x, y) spans [x, x + 1) x [y, y + 1)
+// from the tilemap's position; an active tilemap's full-collider tiles are solid to 2D physics.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,9 +19,17 @@ namespace CreativeSpore.SuperTilemapEditor
         public Object GetObjectParam(string name, Object defaultValue = null) => values.TryGetValue(name, out var v) && v is Object o ? o : defaultValue;
     }
 
+    public enum eTileCollider { None, Full }
+
+    public struct TileColliderData
+    {
+        public eTileCollider type;
+    }
+
     public class Tile
     {
         public ParameterContainer paramContainer = new ParameterContainer();
+        public TileColliderData collData;
     }
 
     /// <summary>The tiles by id.</summary>
@@ -36,6 +45,9 @@ namespace CreativeSpore.SuperTilemapEditor
 
     public class Tilemap : MonoBehaviour
     {
+        internal static readonly List<Tilemap> all = new List<Tilemap>();
+        internal Tilemap() { all.Add(this); }
+
         public Tileset Tileset;
         [SerializeField] int width;
         [SerializeField] int height;
@@ -68,6 +80,18 @@ namespace CreativeSpore.SuperTilemapEditor
         {
             uint d = GetTileData(gridX, gridY);
             return d == Tileset.k_TileData_Empty || Tileset == null ? null : Tileset.GetTile((int)(d & Tileset.k_TileDataMask_TileId));
+        }
+
+        /// <summary>The world boxes of the full-collider cells that the world rect (min, max) touches.</summary>
+        internal List<Bounds> SolidCells(Vector2 min, Vector2 max)
+        {
+            var found = new List<Bounds>();
+            Vector2 o = transform.position;
+            for (int y = Mathf.FloorToInt(min.y - o.y); y < max.y - o.y; y++)
+                for (int x = Mathf.FloorToInt(min.x - o.x); x < max.x - o.x; x++)
+                    if (GetTile(x, y) is { } t && t.collData.type == eTileCollider.Full)
+                        found.Add(new Bounds(o + new Vector2(x + 0.5f, y + 0.5f), Vector2.one));
+            return found;
         }
 
         /// <summary>Redraws the changed cells (nothing is drawn here).</summary>

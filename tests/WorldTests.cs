@@ -66,6 +66,7 @@ public class WorldTests
 	{
 		int chunks = 0;
 		Gc.map.onChunkChanged += (x, y) => chunks++;
+		Player.MyTransform.position = new Vector3(20f, 17f, 0f);
 		Walk("Horizontal", 1f, 2f);
 		Assert.InRange(Player.MyPosition.x - 20f, 4.8f, 5.2f);
 		Assert.Equal(1, chunks);
@@ -78,6 +79,19 @@ public class WorldTests
 		Assert.True(Gc.fishing.Fishing);
 		Walk("Horizontal", 1f, 0.2f);
 		Assert.False(Gc.fishing.Fishing);
+	}
+
+	[Fact]
+	public void TheTreeBorderAndAPlacedCraftTableStopThePlayer()
+	{
+		Stand(20f, 28f, 0f, 1f);
+		Walk("Vertical", 1f, 2f);
+		Assert.InRange(Player.MyPosition.y, 30f, 30.5f);
+		Give(GameData.craftTable, 1);
+		Stand(30f, 20f, 1f, 0f);
+		Hit();
+		Walk("Horizontal", 1f, 1f);
+		Assert.InRange(Player.MyPosition.x, 30.2f, 30.4f);
 	}
 
 	[Fact]

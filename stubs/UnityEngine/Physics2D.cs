@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine: 2D physics (Rigidbody2D, box and circle colliders, triggers, overlap and cast queries, layers).
+// Stand-in for the Unity engine: 2D physics (Rigidbody2D, box and circle colliders, triggers, solid contacts that stop
+// dynamic bodies (no bounce, no friction) at colliders and at the solid tiles of active tilemaps, overlap and cast queries, layers).
 using System;
 using System.Collections.Generic;
+using CreativeSpore.SuperTilemapEditor;
 
 namespace UnityEngine
 {
@@ -108,7 +110,7 @@ namespace UnityEngine
 
         internal static void Clear()
         {
-            colliders.Clear(); bodies.Clear(); contacts.Clear();
+            colliders.Clear(); bodies.Clear(); contacts.Clear(); Tilemap.all.Clear();
             queriesHitTriggers = true;
         }
 
@@ -124,18 +126,28 @@ namespace UnityEngine
             }
         }
 
-        // ---- simulation: move bodies, then raise trigger messages for overlaps that involve a body ----
+        // ---- simulation: move bodies (a dynamic one stops at solid colliders and solid tiles and is pushed out of
+        // solid colliders it was put into), then raise trigger messages for overlaps that involve a body ----
         internal static void Simulate(float dt)
         {
             bodies.RemoveAll(b => b.destroyed);
             colliders.RemoveAll(c => c.destroyed);
+            Tilemap.all.RemoveAll(m => m.destroyed);
+            var maps = Tilemap.all.FindAll(m => m.isActiveAndEnabled);
+            var solid = colliders.FindAll(c => c.Live && !c.isTrigger);
             foreach (var rb in bodies.ToArray())
             {
                 if (!rb.Live) continue;
                 if (rb.target.HasValue) { rb.position = rb.target.Value; rb.target = null; }
-                else if (rb.bodyType != RigidbodyType2D.Static && rb.velocity != Vector2.zero) rb.position += rb.velocity * dt;
+                else if (rb.bodyType == RigidbodyType2D.Kinematic) rb.position += rb.velocity * dt;
+                else if (rb.bodyType == RigidbodyType2D.Dynamic && rb.velocity != Vector2.zero)
+                {
+                    Move(rb, new Vector2(rb.velocity.x * dt, 0), solid, maps);
+                    Move(rb, new Vector2(0, rb.velocity.y * dt), solid, maps);
+                }
                 if (rb.drag > 0) rb.velocity *= 1f / (1f + rb.drag * dt);
             }
+            foreach (var rb in bodies) if (rb.Live && rb.bodyType == RigidbodyType2D.Dynamic) Separate(rb, solid);
             var live = colliders.FindAll(c => c.Live).ConvertAll(Shape.Of);
             var now = new HashSet<(Collider2D, Collider2D)>();
             foreach (var a in live)
@@ -152,7 +164,72 @@ namespace UnityEngine
             contacts = now;
         }
 
-        // Solid contacts are not resolved here (the game moves through none), so only trigger messages are raised.
+        // Moves a dynamic body by step unless that takes one of its solid colliders deeper into another
+        // body's solid collider or a solid tile: then it goes as near as it can and stops along the step.
+        static void Move(Rigidbody2D rb, Vector2 step, List<Collider2D> solid, List<Tilemap> maps)
+        {
+            if (step == Vector2.zero) return;
+            var own = new List<Shape>();
+            var solids = new List<Shape>();
+            foreach (var c in solid) (c.attachedRigidbody == rb ? own : solids).Add(Shape.Of(c));
+            var reach = new Vector2(Math.Abs(step.x), Math.Abs(step.y));
+            foreach (var s in own)
+                foreach (var m in maps)
+                    foreach (var b in m.SolidCells(s.center - s.half - reach, s.center + s.half + reach))
+                        solids.Add(new Shape { center = b.center, half = b.extents });
+            if (!Blocked(own, step, solids)) { rb.position += step; return; }
+            rb.position += step * Edge(t => !Blocked(own, step * t, solids), 0, 1);
+            rb.velocity = step.x != 0 ? new Vector2(0, rb.velocity.y) : new Vector2(rb.velocity.x, 0);
+        }
+
+        static bool Blocked(List<Shape> own, Vector2 step, List<Shape> solids)
+        {
+            foreach (var a in own)
+                foreach (var b in solids)
+                    if (Hits(a, step, b) && (a.center + step - b.center).sqrMagnitude < (a.center - b.center).sqrMagnitude) return true;
+            return false;
+        }
+
+        // Does a, moved by step, overlap b? Shapes may overlap by the engine's slop, as they rest in contact;
+        // a tile (no collider) meets a body's bounding box, so that the body slides round its corners.
+        const float Slop = 0.005f;
+        static bool Hits(Shape a, Vector2 step, in Shape b)
+        {
+            a.center += step;
+            a.circle &= b.c != null;
+            a.r -= Slop;
+            a.half -= new Vector2(Slop, Slop);
+            return Overlaps(a, b);
+        }
+
+        // The t nearest bad (to a 1/4096 of the way) at which free holds, given that it holds at ok.
+        static float Edge(Func<float, bool> free, float ok, float bad)
+        {
+            for (int i = 0; i < 12; i++) { float t = (ok + bad) / 2; if (free(t)) ok = t; else bad = t; }
+            return ok;
+        }
+
+        // A dynamic body put inside another body's solid collider (through its transform) is pushed out
+        // along the line of their centres, as the engine's solver does; another dynamic body takes half.
+        static void Separate(Rigidbody2D rb, List<Collider2D> solid)
+        {
+            foreach (var oc in solid)
+            {
+                if (oc.attachedRigidbody != rb) continue;
+                foreach (var c in solid)
+                {
+                    Shape a = Shape.Of(oc), b = Shape.Of(c);
+                    if (b.rb == rb || !Hits(a, Vector2.zero, b)) continue;
+                    var dir = a.center == b.center ? Vector2.up : (a.center - b.center).normalized;
+                    var push = dir * Edge(t => !Hits(a, dir * t, b), (a.half + b.half).magnitude, 0);
+                    bool share = b.rb != null && b.rb.bodyType == RigidbodyType2D.Dynamic;
+                    rb.position += share ? push / 2 : push;
+                    if (share) b.rb.position -= push / 2;
+                }
+            }
+        }
+
+        // Solid contacts stop bodies (above) and raise no messages; only trigger messages are raised.
         static void Notify((Collider2D a, Collider2D b) p, string phase)
         {
             Tell(p.a, p.b, "OnTrigger" + phase + "2D");
