@@ -121,7 +121,7 @@ public class FovController : MonoBehaviour {
 
     private void FovUpdateByTime(TimeController.TimeState state)
     {
-        if (state == TimeController.TimeState.Day)
+        if (state == TimeController.TimeState.Day || state == TimeController.TimeState.Morning)
         {
             Day(instant: true);
         }

@@ -76,7 +76,8 @@ public static partial class GameData
 		tool.HP = hp;
 		tool.Damage = 2;
 		tool.useSound = sound;
-		tool.colliderOffset = new Vector3(0.3f, 0f, 0f);
+		// The hit point lies ahead as the action spot does: along (1, 1) on the turned pivot.
+		tool.colliderOffset = new Vector3(0.3f, 0.3f, 0f) * 0.7071f;
 		return tool;
 	}
 
@@ -190,7 +191,7 @@ public static partial class GameData
 		sword.Exp = 10;
 		sword.Range = 0.3f;
 		sword.KnockBack = true;
-		sword.colliderOffset = new Vector3(0.4f, 0f, 0f);
+		sword.colliderOffset = new Vector3(0.4f, 0.4f, 0f) * 0.7071f;
 		sword.useSound = Sfx.swordSwing;
 		magicBolt = Make<AmmoAsset>(34, "Magic Bolt");
 		magicBolt.Damage = 4;
@@ -240,11 +241,14 @@ public static partial class GameData
 		wallTile = Placeable<WallTileAsset>(61, "Wall", 1);
 		seed = Placeable<PlantAsset>(62, "Carrot Seed", 1);
 		seed.stages = GameStart.Blanks("Carrot", 4);
+		seed.Exp = 10;
 		seed.harvest = new ItemDrop[] { Drop(carrot, 1f, 1, 2), Drop(seed, 0.5f) };
 		feeder = Placeable<FeederAsset>(64, "Feeder", 10);
 		feeder.accepts = carrot;
+		feeder.Exp = 2;
 		feeder.onSprite = GameStart.Blank("Feeder Full");
 		incubator = Placeable<MachineAsset>(65, "Incubator", 10);
+		incubator.Exp = 20;
 		egg = Make<ItemAsset>(66, "Egg", 10, 10);
 		craftTable = Placeable<MachineAsset>(67, "Craft Table", 10);
 		storageChest = Placeable<StorageAsset>(68, "Storage Chest", 10);

@@ -43,7 +43,6 @@ public static partial class GameStart
 		gc.camera = cam.AddComponent<CameraController>();
 
 		Fog<FovController>("FovController", root.transform, 256);
-		Fog<StaticFogController>("StaticFogController", root.transform, 64);
 		WeatherController weather = Node("Weather", root.transform).AddComponent<WeatherController>();
 		GameObject fog = Node("Fog", weather.transform);
 		GameObject rain = Node("Rain", weather.transform);
@@ -133,6 +132,7 @@ public static partial class GameStart
 		GameObject go = player.gameObject;
 		go.tag = "Player";
 		Transform body = go.transform.Find("Sprite");
+		Fill(player, body);
 		PlayerMovement movement = go.AddComponent<PlayerMovement>();
 		Set(movement, "anim", body.gameObject.AddComponent<Animator>());
 		Set(movement, "shadowSprite", Node("Shadow", go.transform).AddComponent<SpriteRenderer>());
@@ -204,7 +204,7 @@ public static partial class GameStart
 
 	/// <summary>
 	/// The dungeon beside the map (south of it, out of the floors' grid): its controller with the
-	/// waiting area at the map's start, and one instance with its spawn points and tilemap.
+	/// waiting area at the map's start, and one instance with its spawn points, tilemap and static fog.
 	/// </summary>
 	static void BuildDungeon(GameController gc, Transform parent)
 	{
@@ -216,6 +216,7 @@ public static partial class GameStart
 		GameObject content = Node("DungeonContent", go.transform);
 		GameObject instance = Node("Dungeon0", content.transform);
 		instance.transform.position = new Vector3(0f, -40f, 0f);
+		Fog<StaticFogController>("StaticFogController", parent, 64).transform.position += instance.transform.position;
 		DungeonInstanceController dungeon = instance.AddComponent<DungeonInstanceController>();
 		Set(dungeon, "asset", GameData.dungeon);
 		Set(dungeon, "map", Tiles("Tilemap", instance.transform, GameData.dungeonLayout));

@@ -39,6 +39,9 @@ public class HotkeyController : MonoBehaviour
 			{
 				hotkeys[i] = new InventorySlot();
 				GameController.instance.hud.ui_HotKeys.AddUISlot(hotkeys[i], i).onSelectSlot += SelectSlot;
+				// Whatever empties the selected slot (crafting grid, storage, inventory) frees the hands.
+				int slot = i;
+				hotkeys[i].onChange += (sprite, properties) => { if (slot == selected && properties.item == null) Reselect(); };
 			}
 			inited = true;
 		}

@@ -6,7 +6,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The game's screen: every panel, the gem balance, the fade and the menu. A menu is active while
-/// a panel that takes the whole screen is open, and then the player does not move.
+/// a panel that takes the whole screen is open, and then the player does not move. A panel that a
+/// hit opens (station, chest, shop) takes the touch, as the engine's UI would: the attack ends.
 /// </summary>
 public class HudController : MonoBehaviour
 {
@@ -109,6 +110,7 @@ public class HudController : MonoBehaviour
 	/// </summary>
 	public void ToggleInventoryCustomCrafting(string title)
 	{
+		PlayerWeapon.ATTACKING = false;
 		ui_Inventory.Show();
 		ui_Crafting.ShowCrafting(title);
 	}
@@ -118,6 +120,7 @@ public class HudController : MonoBehaviour
 	/// </summary>
 	public void ToggleShop(List<InventorySlot> slots, int count, string title)
 	{
+		PlayerWeapon.ATTACKING = false;
 		ui_Inventory.Show();
 		ui_Storage.ShowSlots(slots, count, title);
 	}
@@ -127,6 +130,7 @@ public class HudController : MonoBehaviour
 	/// </summary>
 	public void ShowNPC(NPCAsset npc)
 	{
+		PlayerWeapon.ATTACKING = false;
 		ui_Inventory.Show();
 		ui_IAP.ShowNPC(npc.shop, npc.sprite, npc.Title, npc.quest);
 	}

@@ -37,7 +37,8 @@ public class LevelController : MonoBehaviour
 
     private void Load()
     {
-        // Without a save for this slot, every skill stays at level 0 and no events fire.
+        // Without a save for this slot, every skill stays at level 0; the bars show the levels
+        // either way.
         if (ES2.Exists(SavePath))
         {
             // The stored array must hold at least exp.Length entries, or the copy below throws.
@@ -49,9 +50,9 @@ public class LevelController : MonoBehaviour
                 // The buffer is cleared after use. Save refills it from exp before writing.
                 saveData[i] = 0;
             }
-
-            LoadLevels();
         }
+
+        LoadLevels();
     }
 
     /// <summary>
@@ -187,6 +188,7 @@ public class LevelController : MonoBehaviour
         for (int i = 0; i < currentLevel.Length; i++)
         {
             currentLevel[i] = 0;
+            exp[i] = 0;
         }
     }
 

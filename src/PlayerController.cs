@@ -24,6 +24,8 @@ public class PlayerController : UnitBody
 	const float StarveInterval = 3f;
 
 	public bool mounted;
+	[SerializeField]
+	SpriteRenderer hair, face;
 
 	GameController gc;
 	PlayerMovement movement;
@@ -77,7 +79,7 @@ public class PlayerController : UnitBody
 
 	/// <summary>
 	/// Places the player at its saved place (or the map's start) on the map's floor with its
-	/// saved life and hunger, and follows its worn equipment.
+	/// saved life, hunger and pet, and follows its worn equipment.
 	/// </summary>
 	public void Init()
 	{
@@ -90,10 +92,12 @@ public class PlayerController : UnitBody
 		hunger = PlayerAsset.MaxHunger;
 		Vector2 pos = gc.map.StartPosition;
 		currentHP = -1;
+		ObjectAsset savedPet = null;
 		if (ES2.Exists(PlayerSavePath))
 		{
 			PlayerSaveData data = ES2.Load<PlayerSaveData>(PlayerSavePath);
 			pos = new Vector2(data.x, data.y);
+			savedPet = gc.world.unitAssetList.Item(data.pet);
 			bonusHP = data.bonusHP;
 			currentHP = data.hp;
 			hunger = data.hunger;
@@ -105,14 +109,27 @@ public class PlayerController : UnitBody
 		gc.equipment.onEquipmentChanged += OnEquipmentChanged;
 		gc.equipment.Refresh();
 		Place(pos, gc.map.CurrentFloor);
+		SpawnPet(savedPet);
+		gc.character.onCharacterCreated += ShowLook;
+		ShowLook();
+	}
+
+	/// <summary>
+	/// The player wears the hair and face chosen for the slot.
+	/// </summary>
+	void ShowLook()
+	{
+		hair.sprite = gc.character.HairSprite;
+		face.sprite = gc.character.FaceSprite;
 	}
 
 	void OnDestroy()
 	{
 		if (gc != null)
+		{
 			gc.equipment.onEquipmentChanged -= OnEquipmentChanged;
-		if (pet != null && pet.Alive)
-			pet.Dead(false);
+			gc.character.onCharacterCreated -= ShowLook;
+		}
 	}
 
 	/// <summary>
@@ -140,6 +157,8 @@ public class PlayerController : UnitBody
 		data.hp = currentHP;
 		data.bonusHP = bonusHP;
 		data.hunger = hunger;
+		if (pet != null && pet.Alive)
+			data.pet = pet.asset.id;
 		ES2.Save<PlayerSaveData>(data, PlayerSavePath);
 		return null;
 	}
@@ -387,19 +406,20 @@ public class PlayerController : UnitBody
 	}
 
 	/// <summary>
-	/// The game-over panel's button: back to life at the resurrection stone, else the bed, else
-	/// the map's start.
+	/// The game-over panel's button: back to life at the resurrection stone, else a placed bed (not
+	/// one dropped as loot), else the map's start; the wild units leave.
 	/// </summary>
 	public void Respawn()
 	{
 		if (!dead)
 			return;
 		dead = false;
+		gc.world.Reset(false, true);
 		currentHP = maxHP;
 		hunger = Mathf.Max(hunger, PlayerAsset.MaxHunger / 2f);
 		Objects spot = gc.world.ResStone;
 		if (spot == null || !spot.Alive)
-			spot = gc.world.FindBed();
+			spot = gc.world.FindBed() as PlacableObject;
 		if (spot != null && spot.Alive)
 			gc.map.MovePlayer(spot.MyPosition + Vector2.down, spot.CurrentFloor);
 		else

@@ -64,7 +64,8 @@ public class StorageSavesSlotData
 }
 
 /// <summary>
-/// The player's own state in the slot: place, life (with lasting bonus) and hunger.
+/// The player's own state in the slot: place, life (with lasting bonus), hunger and the pet's
+/// asset id (0 for none).
 /// </summary>
 [Serializable]
 public class PlayerSaveData
@@ -74,6 +75,7 @@ public class PlayerSaveData
 	public int hp;
 	public int bonusHP;
 	public float hunger;
+	public int pet;
 }
 
 /// <summary>

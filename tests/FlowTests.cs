@@ -19,6 +19,7 @@ public class FlowTests
 		Assert.Equal("Face_1", EngineHost.Find("UI_CharacterCreate/face").GetComponent<UnityEngine.UI.Image>().sprite.name);
 		EngineHost.Type("nameInput", "Ann");
 		play.Call("UI_CharacterCreate", "Create");
+		Assert.Equal("Face_1", EngineHost.Find("Player(Clone)/Sprite/face").GetComponent<SpriteRenderer>().sprite.name);
 		Assert.False(play.Gc.hud.ui_CharacterCreate.Active);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(new[] { "0", "1", "Ann" }, ES2.LoadArray<string>(play.Gc.SlotSavePath + "&tag=pAsset")[0..3]);
@@ -28,6 +29,7 @@ public class FlowTests
 		play.Wait(1f);
 		Assert.False(play.Gc.hud.ui_CharacterCreate.Active);
 		Assert.Equal("Ann", play.Gc.character.CharName);
+		Assert.Equal("Face_1", EngineHost.Find("Player(Clone)/Sprite/face").GetComponent<SpriteRenderer>().sprite.name);
 		play.NoExceptions();
 	}
 
@@ -86,6 +88,9 @@ public class FlowTests
 		play.Gc.hud.ui_Level.Show();
 		Assert.Equal("2", EngineHost.Find("UI_Level/Crafting/level").GetComponent<TMPro.TextMeshProUGUI>().text);
 		Assert.Contains("3", EngineHost.Find("UI_Level/levelText").GetComponent<TMPro.TextMeshProUGUI>().text);
+		play.Gc.ReturnToMenu();
+		play.StartSlot(1);
+		Assert.Equal("0", EngineHost.Find("UI_Level/Crafting/level").GetComponent<TMPro.TextMeshProUGUI>().text);
 	}
 
 	[Fact]

@@ -129,6 +129,19 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void TheHeldItemMovedToTheGridLeavesTheHand()
+	{
+		Gc.hotkey.MoveInventoryToHotKey(Add(GameData.storageChest), 0);
+		play.Call("HotKeySlot_0", "Select");
+		play.Call("Hud", "ToggleInventory");
+		Drag("HotKeySlot_0", "DiscoverSlot_0");
+		play.Call("Hud", "ToggleInventory");
+		play.Stand(30f, 20f, 1f, 0f);
+		play.Hit();
+		Assert.Null(At<PlacableObject>(31f, 20f));
+	}
+
+	[Fact]
 	public void HelmetArmorRingsShieldAndArrowsAreWornAndTakenOff()
 	{
 		foreach (ObjectAsset item in new ObjectAsset[] { GameData.helmet, GameData.armor, GameData.ring, GameData.shield })

@@ -80,4 +80,15 @@ public class ServiceTests
 		Assert.True(fov.enabled);
 		Assert.EndsWith("Audio: music NightMusic (volume 0.25)", play.Log.ToString().Split('\n').Last(l => l.Contains("Audio: music")).Trim());
 	}
+
+	[Fact]
+	public void AMorningLoadIsDay()
+	{
+		Play play = new Play();
+		play.StartSlot(0);
+		ES2.Save<int>(new int[] { 1, 6 }, play.Gc.SlotSavePath + "&tag=time");
+		play = new Play(play.DataDir);
+		play.StartSlot(0);
+		Assert.False(EngineHost.Find("FovController").GetComponent<SpriteRenderer>().enabled);
+	}
 }

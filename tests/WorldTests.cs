@@ -112,6 +112,29 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void ASwordHitsTheBushItFaces()
+	{
+		Give(GameData.sword, 1);
+		Stand(20f, 17f, 0f, 1f);
+		Hit();
+		Assert.Null(At<ItemObject>(20f, 18f));
+	}
+
+	[Fact]
+	public void AHitThatOpensAPanelActsOnce()
+	{
+		Give(GameData.storageChest, 1);
+		Stand(30f, 20f, 1f, 0f);
+		Hit();
+		play.Call("HotKeySlot_1", "Select");
+		Hit();
+		Assert.True(Gc.hud.ui_Storage.Active);
+		play.Call("Hud", "ToggleInventory");
+		play.Wait(1f);
+		Assert.False(Gc.hud.MenuActive);
+	}
+
+	[Fact]
 	public void PlaceEatMountSummonAndShoot()
 	{
 		Give(GameData.craftTable, 1);
@@ -203,6 +226,8 @@ public class WorldTests
 	public void PlantsGrowMachinesWorkAndChestsOpen()
 	{
 		float stage = GameData.seed.hoursPerStage * TimeController.Instance.HourInSeconds;
+		int farming = 0;
+		LevelController.onExpGain += (skill, current, max) => farming += skill == LevelSkills.Farming ? 1 : 0;
 		Give(GameData.hoe, 1);
 		Stand(33f, 20f, 1f, 0f);
 		Hit();
@@ -235,6 +260,7 @@ public class WorldTests
 		play.Wait(GameData.incubatorList.items[0].bakeHours * TimeController.Instance.HourInSeconds + 1f);
 		At<Incubator>(26f, 22f).Interact(null);
 		Assert.Single(Live<HatchedUnit>());
+		Assert.Equal(3, farming);
 		play.Wait(8f);
 		Assert.Contains(Live<LootItem>(), l => l.asset == GameData.egg);
 		Give(GameData.adChest, 1, 7);
@@ -281,6 +307,8 @@ public class WorldTests
 		Stand(20f, 17f, 0f, 1f);
 		Hit(3);
 		Player.MyTransform.position = new Vector3(12f, 25f, 0f);
+		Give(GameData.whistle, 1, 4);
+		Hit();
 		Gc.QuickSave(false);
 		Gc.ReturnToMenu();
 		play.StartSlot(0);
@@ -291,14 +319,19 @@ public class WorldTests
 		Assert.Single(Live<HatchedUnit>());
 		Assert.Null(At<ItemObject>(20f, 18f));
 		Assert.NotNull(At<ItemObject>(14f, 18f));
+		Assert.Single(Live<PetUnit>());
 	}
 
 	[Fact]
 	public void TheDungeonSpawnsAndResetsWhenAllAreBack()
 	{
+		Transform fog = EngineHost.Find("StaticFogController").transform;
+		System.Func<bool> fogged = () => Mathf.Max(Mathf.Abs(fog.position.x - Player.MyPosition.x), Mathf.Abs(fog.position.y - Player.MyPosition.y)) < fog.localScale.x / 2f;
+		Assert.False(fogged());
 		Gc.dungeonController.TurnOn();
 		Gc.dungeonController.InitDungeon(0);
 		Assert.Equal(new Vector2(2f, -38f), Player.MyPosition);
+		Assert.True(fogged());
 		Assert.Equal(4, Live<Unit>().Count);
 		Player.MyTransform.position = new Vector3(20f, 16f, 0f);
 		play.Wait(6f);
@@ -315,12 +348,16 @@ public class WorldTests
 	public void DeathDropsTheItemsUnlessARingOfDeathIsWorn()
 	{
 		Give(GameData.sword, 1);
+		Gc.inventory.AddToInventory(GameData.bed, 1);
+		Gc.map.SpawnUnit(22, 16, GameData.slimeKing);
 		Player.TakeDamage(1000, null, false, true);
 		play.Wait(0.5f);
 		Assert.True(Gc.hud.ui_Gameover.Active);
 		Assert.Null(Gc.hotkey.GetInventorySlot(0).item);
 		Assert.Contains(Live<LootItem>(), l => l.asset == GameData.sword);
 		Player.Respawn();
+		Assert.Empty(Live<Unit>());
+		Assert.Equal(Gc.map.StartPosition, Player.MyPosition);
 		Assert.False(Gc.hud.ui_Gameover.Active);
 		Assert.Equal(Player.MaxHP, Player.HP);
 		Gc.equipment.EquipSlot(Gc.inventory.AddToInventory(GameData.ring, 1, new ItemProperties()), 2);
