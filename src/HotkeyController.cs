@@ -145,8 +145,7 @@ public class HotkeyController : MonoBehaviour
 	/// </summary>
 	public void UseEquippedSlot()
 	{
-		if (!hotkeys[selected].Use(1))
-			Reselect();
+		hotkeys[selected].Use(1);
 	}
 
 	/// <summary>
@@ -171,8 +170,7 @@ public class HotkeyController : MonoBehaviour
 				continue;
 			int take = Mathf.Min(qty, hotkeys[i].Quantity);
 			qty -= take;
-			if (!hotkeys[i].Use(take) && i == selected)
-				Reselect();
+			hotkeys[i].Use(take);
 		}
 		return qty > 0 ? qty : -1;
 	}
