@@ -82,8 +82,10 @@ public class DungeonController : MonoBehaviour
         started = false;
         currentDungeon = 0;
         currentDungeonController = null;
-        // Units are passed in as the same list, which the coroutine clears when done.
-        Timing.RunCoroutine(_Reset(units,turnOff));
+        // The coroutine works on a copy, so units spawned by a new dungeon meanwhile are kept.
+        Timing.RunCoroutine(_Reset(new List<Objects>(units),turnOff));
+        units.Clear();
+        Timing.KillCoroutines(tag);
 
         if (turnOff && GameController.instance.player != null)
             GameController.instance.player.onPlayerDead -= GameController_instance_player_onPlayerDead;
@@ -197,7 +199,8 @@ public class DungeonController : MonoBehaviour
         GameController.instance.multiplayer.Dungeon = true;
 
         currentDungeonController.InitDungeon();
-        // The loop runs until stopped by tag, polling every 5 s and detecting only on the master.
+        // The loop runs until Reset stops it by tag, polling every 5 s and detecting only on the
+        // master.
         Timing.RunCoroutine(_DetectPlayers(), tag);
 
         if (GameController.instance.multiplayer.MasterRpc)

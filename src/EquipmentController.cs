@@ -287,7 +287,7 @@ public class EquipmentController : MonoBehaviour
             }
         }
 
-        Switch(inventorySlot, invSlots[fromSlot]);
+        Switch(invSlots[fromSlot], inventorySlot);
     }
 
     public HelmetAsset Helmet

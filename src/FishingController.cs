@@ -97,12 +97,11 @@ public class FishingController : MonoBehaviour
     {
         if (resource != null)
         {
-            // This assumes a FishingRodAsset is equipped. Any other item makes rod null and
-            // throws.
+            // A rod put away during the minigame gives no extra catches or XP.
             FishingRodAsset rod = (GameController.instance.hotkey.EquippedItem as FishingRodAsset);
-            resource.DropItems(fishSpot, rod.ExtraCatches, false);
+            resource.DropItems(fishSpot, rod != null ? rod.ExtraCatches : 0, false);
 
-            GameController.instance.level.GainExp(LevelSkills.TreasureHunting, 15 + rod.ExtraXP);
+            GameController.instance.level.GainExp(LevelSkills.TreasureHunting, 15 + (rod != null ? rod.ExtraXP : 0));
         }
         else if (noFishWater.DropItems(fishSpot) == false)
         {

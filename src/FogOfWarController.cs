@@ -112,8 +112,8 @@ public class FogOfWarController : MonoBehaviour {
 		for(int radY = radY0; radY <= radY1; radY++) {
 			for(int radX = radX0; radX <= radX1; radX++) {
 				int i = _textureSize*radY+radX;
-				// Indexes that fall off either end of the flat array are skipped, but a circle
-				// near the left or right edge still wraps onto the neighbouring row.
+				// Indexes that fall off either end of the flat array are skipped, and a column
+				// outside the texture is not written, so a circle does not wrap onto the next row.
 				if (i >= _pixels.Length || i < 0)
 					continue;
 				pixel = _pixels[i];
@@ -131,7 +131,8 @@ public class FogOfWarController : MonoBehaviour {
 					}else{
 						pixel.a -= (_FovStep * (low+1)) + _FovStep;
 					}
-					_pixels[i] = pixel;
+					if (radX >= 0 && radX < _textureSize)
+						_pixels[i] = pixel;
 				} else {
 					float small = 0;
 					if (radX < originX){
@@ -151,7 +152,8 @@ public class FogOfWarController : MonoBehaviour {
 					
 				
 					pixel.a -= (_FovStep * low) + _FovStep + small;
-					_pixels[i] = pixel;
+					if (radX >= 0 && radX < _textureSize)
+						_pixels[i] = pixel;
 				}
 				
 				

@@ -82,9 +82,11 @@ public class FovController : MonoBehaviour {
         {
             _revealers[floor].Add(obj);
 
-            // The circle is drawn at once so a new light shows before the next loop tick.
+            // The circle is drawn at once so a new light on the shown floor appears before the
+            // next loop tick.
             tmpV2 = obj.MyRoundedPosition * _fovSize;
-            CreateCircle((int)tmpV2.x, (int)tmpV2.y, obj.asset.LightRadius);
+            if (floor == gc.map.CurrentFloor)
+                CreateCircle((int)tmpV2.x, (int)tmpV2.y, obj.asset.LightRadius);
         }
     }
 

@@ -329,7 +329,8 @@ public class InventoryController : MonoBehaviour
     {
         // Once a coin stack reaches 100 or more, each full hundred becomes one coin of the next
         // tier and the remainder stays. For example, 250 copper leaves 50 copper and adds 2
-        // silver. Adding the silver can recurse into the silver-to-gold roll-up.
+        // silver. Adding the silver can recurse into the silver-to-gold roll-up. With no room for
+        // the next coin and a remainder, the stack stays as it is until a later roll-up.
         if (obj == this.copperCoin)
         {
             if (this.inventory[slot].Quantity > 99)
@@ -343,6 +344,8 @@ public class InventoryController : MonoBehaviour
                 else
                 {
                     int qty2 = this.inventory[slot].Quantity - num;
+                    if (this.GetSameOrEmptySlot(this.silverCoin, qty) == -1)
+                        return;
                     this.RemoveItemsFromInventory(obj, qty2);
                 }
                 this.AddToInventory(this.silverCoin, qty, default(ItemProperties), false);
@@ -359,6 +362,8 @@ public class InventoryController : MonoBehaviour
             else
             {
                 int qty4 = this.inventory[slot].Quantity - num2;
+                if (this.GetSameOrEmptySlot(this.goldCoin, qty3) == -1)
+                    return;
                 this.RemoveItemsFromInventory(obj, qty4);
             }
             this.AddToInventory(this.goldCoin, qty3, default(ItemProperties), false);

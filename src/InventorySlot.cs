@@ -100,15 +100,12 @@ public class InventorySlot
 	public bool AddQty(int qty = 1)
 	{
 		properties.quantity += qty;
-		// Extra above stackSize is dropped, and Refresh is not raised in that case.
+		// Extra above stackSize is dropped.
 		if (properties.quantity > item.stackSize)
 		{
 			properties.quantity = (int)item.stackSize;
 		}
-		else
-		{
-			Refresh();
-		}
+		Refresh();
 		return true;
 	}
 

@@ -227,8 +227,8 @@ public class LevelController : MonoBehaviour
         int currentExp = exp[(int)skill];
         int lastLevelExpRequire = 0;
 
-        // Progress is measured from the previous threshold, but the reported max is the full next
-        // threshold. With thresholds 100 and 250, 180 exp at level 1 reports 80 of 250.
+        // Progress and max are both measured from the previous threshold. With thresholds 100 and
+        // 250, 180 exp at level 1 reports 80 of 150.
         if (currentLevelIndex > 0)
         {
             lastLevelExpRequire = skillAsset.levels[currentLevelIndex - 1].ExpRequired;
@@ -243,7 +243,7 @@ public class LevelController : MonoBehaviour
             }
             else
             {
-                onExpGain(skill, currentExp - lastLevelExpRequire, skillAsset.levels[currentLevelIndex].ExpRequired);
+                onExpGain(skill, currentExp - lastLevelExpRequire, skillAsset.levels[currentLevelIndex].ExpRequired - lastLevelExpRequire);
             }
         }
     }
@@ -281,9 +281,6 @@ public class LevelController : MonoBehaviour
                 max = treasureHunting.levels[currentLevel[(int)skill]].ExpRequired;
                 break;
         }
-        // The bar is updated before the level-up below, so it reflects the level before this gain.
-        UpdateExpBar(skill, skillAsset);
-
         // At most one level is added per call, even when the gain passes several thresholds.
         if (exp[(int)skill] > max)
         {
@@ -293,5 +290,7 @@ public class LevelController : MonoBehaviour
             if (onLevelGain != null)
                 onLevelGain(skill, currentLevel[(int)skill]);
         }
+        // The bar is updated after the level-up, so it reflects the level this gain reached.
+        UpdateExpBar(skill, skillAsset);
     }
 }

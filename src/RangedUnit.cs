@@ -47,10 +47,10 @@ public class RangedUnit : Unit {
 	}
 
 	private void FireMissile() {
-		GameObject ammo = FastPoolManager.GetPool(Asset.ammoAsset.id, Asset.ammoAsset.prefab).FastInstantiate();
-        // Without a target the pooled projectile is taken but never launched.
+        // Without a target no projectile is taken from the pool.
         if (target != null)
         {         
+            GameObject ammo = FastPoolManager.GetPool(Asset.ammoAsset.id, Asset.ammoAsset.prefab).FastInstantiate();
             Vector2 direction = (target.MyPosition - (Vector2)weaponTransform.position).normalized;
             weaponTransform.up = direction;
             ammo.GetComponent<Ammo>().Launch(gameObject, (Vector2)weaponTransform.position, direction, CurrentFloor);

@@ -208,7 +208,7 @@ public class SaveController : MonoBehaviour {
 
 	/// <summary>
 	/// Waits up to 60 seconds for the cloud chain to drive saving to 0, then reports saveSuccess; a
-	/// timeout still reports true unless a failure callback already cleared it.
+	/// timeout reports failure.
 	/// </summary>
 	IEnumerator<float> _SavingToCloud () {
 		saveSuccess = true;
@@ -225,7 +225,7 @@ public class SaveController : MonoBehaviour {
 			wait--;
 		}
 		if (doneSavingFromCloud != null)
-			doneSavingFromCloud (saveSuccess);
+			doneSavingFromCloud (saveSuccess && saving <= 0);
 		isSaving = false;
 	}
 
@@ -236,8 +236,8 @@ public class SaveController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Decrements before checking status; on failure it throws after clearing saveSuccess, so no
-	/// further slot is chained and the waiting coroutine ends only by timeout.
+	/// Decrements before checking status; on failure it clears saveSuccess and ends the chain, so
+	/// the waiting coroutine reports the failure at its next check.
 	/// </summary>
 	void OnSavedGameWritten (SavedGameRequestStatus status, ISavedGameMetadata game) {
 		saving--;
@@ -246,7 +246,8 @@ public class SaveController : MonoBehaviour {
 		} else {
 			MyAnalytics.LogClick ("CloudSavedFail", "Cloud");
 			saveSuccess = false;
-			throw new Exception ("Cloud Save Failed");
+			saving = 0;
+			return;
 		}
 		if (game.Filename == "slot1") {
 			if (ES2.Exists (Definitions.kSavePath_2+"&tag=pAsset")) {				

@@ -20,8 +20,8 @@ public class ServerController : MonoBehaviour {
 	#endregion
 
 	#region Properties
-	public static float Timestamp {
-		get { return (float)TS; }
+	public static double Timestamp {
+		get { return (double)TS; }
 	}
 	public static bool CustomLog {
 		get { return CUSTOMLOG; }
@@ -105,7 +105,7 @@ public class ServerController : MonoBehaviour {
 			// equal to 1. A shorter or malformed reply throws and stops the check with no retry.
 			string[] rows = hs_get.text.Split (","[0]);
 			TS = (double)int.Parse (rows[0]);
-			SERVERVER = float.Parse (rows[1]);
+			SERVERVER = float.Parse (rows[1], System.Globalization.CultureInfo.InvariantCulture);
 			NEEDUPDATE = int.Parse (rows[2]) == 1;
 			MYIP = rows[3];
 			BLOCKSINGLEGOOGLE = int.Parse (rows[4]) == 1;

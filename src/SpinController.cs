@@ -107,7 +107,7 @@ public class SpinController : MonoBehaviour {
 
 	bool TimeHacker()
 	{
-		if (System.DateTime.UtcNow.AddDays(1.0) > Helpers.ConvertFromUnixTimestamp (ServerController.Timestamp))
+		if (System.DateTime.UtcNow > Helpers.ConvertFromUnixTimestamp (ServerController.Timestamp).AddDays(1.0))
 			return true;
 		return false;
 	}
@@ -120,7 +120,7 @@ public class SpinController : MonoBehaviour {
 
 		System.DateTime serverTime = Helpers.ConvertFromUnixTimestamp(ServerController.Timestamp);
 
-		if (System.DateTime.UtcNow.AddDays (1.0) > serverTime ||
+		if (System.DateTime.UtcNow > serverTime.AddDays (1.0) ||
 		    serverTime.AddDays (-4.0) > System.DateTime.UtcNow)
 			return;
 

@@ -111,7 +111,8 @@ public class StaticFogController : MonoBehaviour {
     public void Reset()
     {
         for (int i = 0; i < _revealers.Count; ++i)
-            _revealers.Clear();
+            ClearLastPosition(_revealers[i].localPosition * _fovSize, LightRadius);
+        _revealers.Clear();
     }
 
     public void Init(Transform objs) {
@@ -227,8 +228,8 @@ public class StaticFogController : MonoBehaviour {
         {
             for (int x = startx; x <= endx; x++)
             {
-                // An x outside the texture width runs into the neighbouring row instead of being
-                // clipped. Only indices outside the whole array are skipped.
+                // Indices outside the whole array are skipped, and an x outside the texture width
+                // is not written, so it does not run into the neighbouring row.
                 int index = _textureSize * y + x;
                 if (index >= _pixels.Length)
                     continue;
@@ -254,7 +255,8 @@ public class StaticFogController : MonoBehaviour {
                     else
                         c.a -= FovStep * (step + 1) - FovStep;
 
-                    _pixels[index] = c;                   
+                    if (x >= 0 && x < _textureSize)
+                        _pixels[index] = c;
                 }
                 else
                 {
@@ -276,7 +278,8 @@ public class StaticFogController : MonoBehaviour {
                     }
 
                     c.a -= FovStep * step - FovStep - colon;                          
-                    _pixels[index] = c;
+                    if (x >= 0 && x < _textureSize)
+                        _pixels[index] = c;
                 }
                  
             }

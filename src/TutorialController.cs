@@ -120,6 +120,8 @@ using UnityEngine;
         // -1 keeps Awake from restarting the opening tutorial next launch.
         PlayerPrefs.SetInt("notut", 1);
         PlayerPrefs.SetInt("tut", -1);
+        GameController.instance.onGameStarted -= GameController_instance_onGameStarted;
+        GameController.instance.inventory.onItemAddedToInventory -= GameController_instance_inventory_onItemAddedToInventory;
     }
 
 }

@@ -31,8 +31,9 @@ public class UI_FriendsList : UI_Panel {
 	/// Returns every row to the pool.
 	/// </summary>
 	public void Clear(){
-		for (int i = 0; i < list.childCount; i++) {
-			FastPoolManager.GetPool (prefab, true).FastDestroy (list.GetChild (i).gameObject);
+		for (int i = list.childCount - 1; i >= 0; i--) {
+			if (list.GetChild (i).gameObject.activeSelf)
+				FastPoolManager.GetPool (prefab, true).FastDestroy (list.GetChild (i).gameObject);
 		}
 	}
 
@@ -72,12 +73,12 @@ public class UI_FriendsList : UI_Panel {
 
 	public void AddFriend(){
 		GameController.instance.sound.PlayClick ();
-		// Adding your own UID does nothing and leaves the text in the field; other ids are
-		// lowercased before they are added.
+		// Adding your own UID, in any letter case, does nothing and leaves the text in the field;
+		// other ids are lowercased before they are added.
 		if (input.text == string.Empty || input.text == null) {
 			GameController.instance.hud.ui_Message.Show (Translations.kUIDMissing, true);
 		}
-		else if (input.text != GameController.instance.UID) {
+		else if (input.text.ToLower () != GameController.instance.UID) {
 			FriendsController.instance.AddFriend (input.text.ToLower (), string.Empty);
 			input.text = string.Empty;
 		}

@@ -266,9 +266,7 @@ public class UI_GiftSpin : UI_Panel
             slotsContainers[i].DOLocalRotate(endZ, 0.05f);
         }
 
-        // Yields a float rather than a wait object. Under Timing, this waits until that timestamp,
-        // so it is not a 0.1 s delay.
-        yield return fastSpin7;
+        yield return Timing.WaitForSeconds(fastSpin7);
 
         slotsContainers[item].DOShakeScale(2, 0.5f, 10, 90, true);
 

@@ -201,6 +201,7 @@ public class UI_IAP : UI_Panel
         // it opens on the quest view.
         currentQuestAsset = GameController.instance.quest.mainGameQuest;
         GameController.instance.sound.PlaySfx(Sfx.click);
+        GameController.instance.hud.SellMode(false);
         ShowPanel();
         MenuButtonCanvasOn(false);
         ShowDefaultBuyPanel(false);
@@ -215,6 +216,7 @@ public class UI_IAP : UI_Panel
     public void ShowQuest()
     {
         GameController.instance.sound.PlaySfx(Sfx.click);
+        GameController.instance.hud.SellMode(false);
         ShowDefaultBuyPanel(false);
         ShowSellPanel(false);
         ShowQuestPanel(true);

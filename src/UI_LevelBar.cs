@@ -14,7 +14,7 @@ public class UI_LevelBar : MonoBehaviour
     private void Start()
     {
         // Events are static and shared by every bar, so each handler filters on its own skill.
-        // They are never unsubscribed, so a destroyed bar stays registered.
+        // OnDestroy unsubscribes, so a destroyed bar is not left registered.
         LevelController.onLevelGain += LevelController_onLevelGain;
         LevelController.onExpGain += LevelController_onExpGain;
         // A skill not listed here keeps the title set in the editor.
@@ -36,6 +36,12 @@ public class UI_LevelBar : MonoBehaviour
                 title.text = GameController.instance.lang.Translate(Translations.kTreasureHuntingSkill);
                 break;
         }
+    }
+
+    private void OnDestroy()
+    {
+        LevelController.onLevelGain -= LevelController_onLevelGain;
+        LevelController.onExpGain -= LevelController_onExpGain;
     }
 
     private void LevelController_onExpGain(LevelSkills skill, int current, int max)

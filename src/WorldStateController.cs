@@ -238,7 +238,7 @@ public class WorldStateController : MonoBehaviour {
 
             if(gc.IsPlaying(true)) {
                 if (gc.multiplayer.IsMaster) {
-                    if(currentSpawnLimit[map.CurrentFloor] < AdjustedLimit) {
+                    if(map.CurrentFloor < spawnAssetList.spawns.Length && currentSpawnLimit[map.CurrentFloor] < AdjustedLimit) {
                         SpawnUnit();
                     }
                 }

@@ -145,6 +145,8 @@ public class FlowTests
 		Assert.Contains("left stick", EngineHost.Find("UI_Confirm/message").GetComponent<TMPro.TextMeshProUGUI>().text);
 		play.Call("UI_Confirm", "No");
 		Assert.Equal(1, PlayerPrefs.GetInt("notut", 0));
+		play.Gc.inventory.AddToInventory(GameData.sword, 1);
+		Assert.False(confirm.Active);
 		play.Gc.ReturnToMenu();
 		play.StartSlot(0);
 		Assert.False(confirm.Active);

@@ -283,6 +283,13 @@ public class ItemTests
 		play.Call("UI_IAP", "Buy");
 		Assert.Equal(9980, Gc.inventory.GetCurrency);
 		Assert.Equal(new[] { 0, 99, 80 }, new[] { Qty(GameData.gold), Qty(GameData.silver), Qty(GameData.copper) });
+		while (Add(GameData.axe) != -1) { }
+		Add(GameData.silver, 50);
+		Assert.Equal(new[] { 0, 149 }, new[] { Qty(GameData.gold), Qty(GameData.silver) });
+		Gc.inventory.RemoveItemsFromInventory(GameData.silver, 149);
+		Add(GameData.axe);
+		Add(GameData.copper, 50);
+		Assert.Equal(new[] { 0, 130 }, new[] { Qty(GameData.silver), Qty(GameData.copper) });
 	}
 
 	[Fact]

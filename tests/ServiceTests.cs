@@ -74,9 +74,12 @@ public class ServiceTests
 	{
 		GameBackend.Version = "1.5";
 		GameBackend.ForceUpdate = true;
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 		try
 		{
 			Play play = new Play();
+			Assert.Equal(1.5f, ServerController.ServerVersion);
 			Assert.Equal("Update is required", EngineHost.Find("UI_Confirm/message").GetComponent<TMPro.TextMeshProUGUI>().text);
 			play.Call("UI_Confirm", "Yes");
 			Assert.Contains("Open URL: market://details", play.Log.ToString());
@@ -86,6 +89,7 @@ public class ServiceTests
 		}
 		finally
 		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
 			GameBackend.Version = null;
 			GameBackend.ForceUpdate = false;
 		}

@@ -178,13 +178,15 @@ public class WorldTests
 
 	/// <summary>
 	/// Casts at the water, then tilts the device toward the bar's target (or to the end far from
-	/// it) each frame until the fish is landed or gets away.
+	/// it) each frame until the fish is landed or gets away; the rod may be put away after the cast.
 	/// </summary>
-	void Fish(bool follow)
+	void Fish(bool follow, bool putAway = false)
 	{
 		Give(GameData.fishingRod, 1);
 		Stand(20f, 14.2f, 0f, -1f);
 		Hit();
+		if (putAway)
+			play.Call("HotKeySlot_1", "Select");
 		for (int i = 0; i < 3000 && Gc.fishing.Fishing; i++)
 		{
 			float gap = Gc.fishing.target.localPosition.x - Gc.fishing.ball.localPosition.x;
@@ -207,6 +209,12 @@ public class WorldTests
 			landed = Live<LootItem>().Exists(l => l.asset == GameData.fish);
 		}
 		Assert.True(landed);
+		int fish = Live<LootItem>().FindAll(l => l.asset == GameData.fish).Count;
+		for (int i = 0; i < 10 && Live<LootItem>().FindAll(l => l.asset == GameData.fish).Count == fish; i++)
+			Fish(true, true);
+		Assert.True(Live<LootItem>().FindAll(l => l.asset == GameData.fish).Count > fish);
+		Assert.False(Gc.fishing.Fishing);
+		play.NoExceptions();
 	}
 
 	[Fact]
@@ -220,7 +228,7 @@ public class WorldTests
 			u.Dead(false);
 		GameData.spawns.spawns[0].limit = 0;
 		int hp = Player.HP;
-		Gc.map.SpawnUnit(23, 16, GameData.slime);
+		Gc.map.SpawnUnit(22, 16, GameData.slime);
 		for (int i = 0; i < 50 && Player.HP == hp; i++)
 			play.Wait(0.1f);
 		Assert.True(Player.HP < hp);
@@ -350,6 +358,10 @@ public class WorldTests
 		Player.MyTransform.position = new Vector3(20f, 16f, 0f);
 		play.Wait(6f);
 		Assert.Empty(Live<Unit>());
+		int polls = 0;
+		EngineHost.Find("PlayerDetector").GetComponent<PlayerDetector>().inDungeonWaitingArea += count => polls++;
+		play.Wait(6f);
+		Assert.Equal(0, polls);
 		for (int i = 0; i < 20; i++)
 			Gc.level.GainExp((LevelSkills)(i % 4), 200);
 		Assert.True(Gc.level.Level > 20);
