@@ -209,10 +209,11 @@ public class WorldTests
 			landed = Live<LootItem>().Exists(l => l.asset == GameData.fish);
 		}
 		Assert.True(landed);
-		int fish = Live<LootItem>().FindAll(l => l.asset == GameData.fish).Count;
-		for (int i = 0; i < 10 && Live<LootItem>().FindAll(l => l.asset == GameData.fish).Count == fish; i++)
+		System.Func<int> fish = () => Live<LootItem>().FindAll(l => l.asset == GameData.fish).Count;
+		int before = fish();
+		for (int i = 0; i < 10 && fish() == before; i++)
 			Fish(true, true);
-		Assert.True(Live<LootItem>().FindAll(l => l.asset == GameData.fish).Count > fish);
+		Assert.True(fish() > before);
 		Assert.False(Gc.fishing.Fishing);
 		play.NoExceptions();
 	}
